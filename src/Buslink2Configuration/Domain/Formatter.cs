@@ -1,0 +1,35 @@
+namespace BusLink2.Buslink2Configuration.Domain
+{
+    /// <summary>
+    /// Appends a suffix to formatted numbers and strips it again when parsing.
+    /// </summary>
+    public class Formatter : IFormatter
+    {
+        private readonly string suffix;
+        private readonly string formatString;
+        private double currentValue;
+
+        public Formatter(string format, string suffix)
+        {
+            formatString = $"{format} {suffix}";
+            this.suffix = suffix;
+        }
+
+        public string Format(double value)
+        {
+            // Remembers the last shown value as the fallback for unparsable input.
+            currentValue = value;
+            return string.Format(formatString, value);
+        }
+
+        public double FormatBack(string str)
+        {
+            if (!string.IsNullOrEmpty(suffix)) {
+                // The dot becomes a comma before parsing, which suits cultures using a decimal
+                // comma.
+                str = str.Replace(".", ",").Replace(suffix, "");
+            }
+            return double.TryParse(str, out double parsedValue) ? parsedValue : currentValue;
+        }
+    }
+}

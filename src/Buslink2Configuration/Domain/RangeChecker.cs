@@ -1,0 +1,94 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using BusLink2.Logic;
+
+namespace BusLink2.Buslink2Configuration.Domain
+{
+    /// <summary>
+    /// Keeps the parameter list in non-increasing order of pending value while active. The
+    /// direction of the last change decides which side gets adjusted.
+    /// </summary>
+    public class RangeChecker : IActivatable
+    {
+        private readonly List<Parameter> parameters;
+        /// <summary>
+        /// The last pending value seen from any parameter in the list, not a value kept per
+        /// parameter.
+        /// </summary>
+        private int oldValue;
+        private bool activated = false;
+
+        public RangeChecker(List<Parameter> parameters)
+        {
+            this.parameters = parameters;
+            foreach (Parameter parameter in parameters)
+            {
+                parameter.PropertyChanged += parameterPropertyChanged;
+            }
+        }
+
+        public void Activate()
+        {
+            activated = true;
+        }
+
+        public void Deactivate()
+        {
+            activated = false;
+        }
+
+        private void parameterPropertyChanged(object sender, PropertyChangedEventArgs args)
+        {
+            if (activated)
+            {
+                if (args.PropertyName.Equals(nameof(Parameter.UnappliedValue)))
+                {
+                    Parameter parameter = sender as Parameter;
+                    DebugPrinter.PrintEventMessage(string.Format("parameterPropertyChanged: {0}", parameter), System.ConsoleColor.Black);
+                    // Despite its name, this holds the sender's new pending value and not a
+                    // difference.
+                    int valueDifference = (sender as Parameter).UnappliedValue;
+                    if (valueDifference > oldValue)
+                    {
+                        // After an increase, each larger value is copied to the one before it.
+                        // Because the loop runs forward, e.g. [3,2,5] becomes [3,5,5] and not
+                        // [5,5,5].
+                        parameterIncremented();
+                    }
+                    else if (valueDifference < oldValue)
+                    {
+                        // After a decrease, each smaller value is copied to the one after it, e.g.
+                        // [5,1,4] becomes [5,1,1].
+                        parameterDecremented();
+                    }
+                    oldValue = valueDifference;
+                }
+            }
+
+        }
+
+        private void parameterIncremented()
+        {
+            for (int i = 1; i < parameters.Count; i++)
+            {
+                if (parameters[i].UnappliedValue > parameters[i - 1].UnappliedValue)
+                {
+                    // This assignment raises this handler again while the checker is active, and
+                    // oldValue may still hold the previous value.
+                    parameters[i - 1].UnappliedValue = parameters[i].UnappliedValue;
+                }
+            }
+        }
+
+        private void parameterDecremented()
+        {
+            for (int i = 1; i < parameters.Count; i++)
+            {
+                if (parameters[i - 1].UnappliedValue < parameters[i].UnappliedValue)
+                {
+                    parameters[i].UnappliedValue = parameters[i - 1].UnappliedValue;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace BusLink2.Logic
+{
+    /// <summary>
+    /// Main menu entries.
+    /// </summary>
+    public enum MenuItemKey {
+        Configure,
+        Monitoring,
+        Service,
+        Expert,
+        Connection,
+        Settings
+    }
+}
