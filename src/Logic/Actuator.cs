@@ -68,10 +68,10 @@ namespace BusLink2.Logic
         protected int _current;
         protected bool _positionLost;
         protected double _actualSpeed;
-        protected EosState _eosState = EosState.Unknown;
-        protected OverloadState _overloadState = OverloadState.Unknown;
-        protected VccState _vccState = VccState.Unknown;
-        protected RunStatusState _runStatusState = RunStatusState.Idle;
+        protected EosState _eosState = EosState.NONE;
+        protected OverloadState _overloadState = OverloadState.NONE;
+        protected VccState _vccState = VccState.Ok;
+        protected RunStatusState _runStatusState = RunStatusState.IDLE;
         protected RunningState _runningState = RunningState.Stopped;
 
         protected bool strokeLengthUpdated = false;
@@ -247,7 +247,7 @@ namespace BusLink2.Logic
                     updateActualSpeed();
                     if (_runningState == RunningState.RunningToPos)
                     {
-                        if (Math.Abs(_position - _targetPosition) < 3 && _runStatusState == RunStatusState.Idle)
+                        if (Math.Abs(_position - _targetPosition) < 3 && _runStatusState == RunStatusState.IDLE)
                         {
                             StopRun();
                         }
@@ -268,7 +268,7 @@ namespace BusLink2.Logic
         /// </summary>
         private void updateActualSpeed()
         {
-            if (_runStatusState != RunStatusState.Idle)
+            if (_runStatusState != RunStatusState.IDLE)
             {
                 // The time is only updated when the position changes, so dt covers the whole time
                 // the position was still. Before the first change lastTime is 0, so the first
@@ -337,7 +337,7 @@ namespace BusLink2.Logic
         public bool AtTargetPosition()
         {
             // The same 2-count tolerance is used as for stopping a run to position.
-            if (Math.Abs(_position - _targetPosition) < 3 && _runStatusState == RunStatusState.Idle)
+            if (Math.Abs(_position - _targetPosition) < 3 && _runStatusState == RunStatusState.IDLE)
             {
                 return true;
             }
@@ -355,7 +355,7 @@ namespace BusLink2.Logic
         {
             List<InternalParameter_OLD> parameterList = new List<InternalParameter_OLD>();
 
-            List<string> sectionNames = iniFile.getSectionNames();
+            List<string> sectionNames = iniFile.getSectionNames().ToList();
 
             foreach (string sectionName in sectionNames)
             {

@@ -20,7 +20,7 @@ namespace BusLink2.Logic
     {
       setBackgroundImage();
       backgroundImage.SetAbsolutePosition(0, 0);
-      backgroundImage.ScaleToFit(new iTextSharp.text.Rectangle(PageSize.A4));
+      backgroundImage.ScaleToFit(PageSize.A4.Width, PageSize.A4.Height);
     }
 
     private void setBackgroundImage()

@@ -329,7 +329,7 @@ namespace BusLink2.Logic
 				RequestQueue.enqueueManyPrioritized(new Request[]
 				{
 					new StopRunRequest((response) => { }, this /* No point in checking response */ ),
-					new BlockingRequest((response) => { }, RUN_TO_POS_TIMOUT, forceOperation: true),
+					new BlockingRequest((response) => { }, RUN_TO_POS_TIMOUT),
 					_runRequest
 				}, 1);
 			}
@@ -409,7 +409,7 @@ namespace BusLink2.Logic
 				RequestQueue.enqueueManyPrioritized(new Request[]
 				{
 					new StopRunRequest((response) => { }, this /* No point in checking response */ ),
-					new BlockingRequest((response) => { }, RUN_TO_POS_TIMOUT, forceOperation: true),
+					new BlockingRequest((response) => { }, RUN_TO_POS_TIMOUT),
 					targetPosRequest,
 					_runRequest
 				}, 1);

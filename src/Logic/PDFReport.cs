@@ -158,10 +158,10 @@ namespace BusLink2.Logic
 
     private iTextSharp.text.Image getImage(Snapshot snapshot)
     {
-      iTextSharp.text.Image img = iTextSharp.text.Image.GetInstance(snapshot.getImage(), System.Drawing.Imaging.ImageFormat.Png);
+      iTextSharp.text.Image img = iTextSharp.text.Image.GetInstance(snapshot.getImage());
       img.Alignment = Element.ALIGN_CENTER;
       img.Border = iTextSharp.text.Rectangle.BOX;
-      img.BorderColor = iTextSharp.text.BaseColor.BLACK;
+      img.BorderColor = iTextSharp.text.BaseColor.Black;
       img.BorderWidth = 3f;
       // Rotated 90 degrees so a wide graph uses the length of the portrait page.
       img.RotationDegrees = 90;

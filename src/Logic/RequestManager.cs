@@ -71,7 +71,7 @@ namespace BusLink2.Logic
 			Response.ErrorCode errorCode = response.getErrorCode();
 			bool shouldContinue = true;
 
-			if (errorCode == Response.ErrorCode.ERROR_NONE)
+			if (errorCode == Response.ErrorCode.NO_ERROR)
 			{
 				// Success returns the state to OK only from activating or unstable; other states
 				// are left as they are.
@@ -90,7 +90,7 @@ namespace BusLink2.Logic
 				if (connectionState != ConnectionState.ACTIVATING_CFG)
 				{
 					// Only negative error codes are reported and counted.
-					if (errorCode < Response.ErrorCode.ERROR_NONE)
+					if (errorCode < Response.ErrorCode.NO_ERROR)
 					{
 						ReportError(response);
 					}

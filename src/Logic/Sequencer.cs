@@ -9,11 +9,6 @@ using System.Xml.Serialization;
 
 namespace BusLink2.Logic
 {
-    /// <summary>
-    /// NO_STEPS must stay first, because it is the default value the state field starts with.
-    /// </summary>
-    public enum SequencerState { NO_STEPS, IDLE, RUNNING, PAUSED, INTERSTEP_PAUSE };
-
     public class Sequencer
     {
         /// <summary>

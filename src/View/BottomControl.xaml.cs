@@ -232,9 +232,9 @@ namespace BusLink2.View
 		void updateVccStatusInformation(VccState vccState)
 		{
 
-			// A state that is neither Valid, Low nor High keeps the previous tooltip text but
+			// A state that is neither Ok, Low nor High keeps the previous tooltip text but
 			// still shows the invalid icon.
-			if(vccState != VccState.Valid)
+			if(vccState != VccState.Ok)
 			{
 				icon_voltageOutOfRange.Source = new BitmapImage(new Uri("../Images/invalid.png", UriKind.Relative));
 				if(vccState == VccState.Low)

@@ -2,25 +2,12 @@ using System;
 using System.Windows;
 using BusLink2.Logic;
 using System.Windows.Controls;
-using BusLink2.Logic.Configuration;
-using BusLink2.Logic.Requests.Response;
+using static BusLink2.Logic.Requests.Response;
 using System.Windows.Media;
-using BusLink2.Persistency;
 using BusLink2.Properties;
 
 namespace BusLink2.View
 {
-    /// <summary>
-    /// Each value maps to one user setting that stores the last folder used for that kind of file.
-    /// </summary>
-    public enum PathType
-    {
-        SEQUENCE_STEPS,
-        SNAPSHOT,
-        PDF,
-        CONFIGURATION
-    }
-
     /// <summary>
     /// When Ok is false the dialog was cancelled and the other fields are left unset.
     /// </summary>
@@ -340,7 +327,7 @@ namespace BusLink2.View
                 // Report progress by 1
                 _progressBarDialog.AddProgress(text, 1);
             else if (_progressBarDialog.DialogResult != false)      // Report progress, but not successful          - but only if the user didn't cancel the proccess (that's why the check for != false is done)
-                _progressBarDialog.AddProgress(text);
+                _progressBarDialog.AddProgress(text, null);
         }
 
         // Close the progress bar

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using Microsoft.Win32;
-using BusLink2.Logic.ConfigurationPlugins;
 using System.Windows.Controls;
 
 namespace BusLink2.View

@@ -1,7 +1,7 @@
 namespace BusLink2.View
 {
     /// <summary>
-    /// Kinds of file the user can save. Each member names one save target.
+    /// Each value maps to one user setting that stores the last folder used for that kind of file.
     /// </summary>
     public enum PathType
     {

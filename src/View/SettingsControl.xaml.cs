@@ -1,6 +1,7 @@
 using BusLink2.Logic;
 using BusLink2.Properties;
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -39,7 +40,7 @@ namespace BusLink2.View
             _expertMode = expertMode;
 
             string language = UILanguage.getLanguage(TextType.Tag);
-            List<string> languages = UILanguage.getAvailableLanguages(TextType.Tag);
+            List<string> languages = UILanguage.getAvailableLanguages(TextType.Tag).ToList();
 
             foreach (string lang in languages)
             {
@@ -139,7 +140,7 @@ namespace BusLink2.View
 
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
-            System.Diagnostics.Process.Start("http://www.techline.example/?id3=2363");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://www.techline.example/?id3=2363") { UseShellExecute = true });
         }
 
         /// <summary>

@@ -12,9 +12,8 @@ namespace BusLink2.Buslink2Configuration.Domain
 
         public double FormatBack(string str)
         {
-            // Convert.ToInt32 parses decimal text, so the "0x" text produced by Format does not
-            // parse back.
-            return Convert.ToInt32(str);
+            // Reads the "0x" text that Format writes; base 16 accepts the prefix.
+            return Convert.ToInt32(str, 16);
         }
     }
 }

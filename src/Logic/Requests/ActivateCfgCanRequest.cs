@@ -25,6 +25,10 @@ namespace BusLink2.Logic.Requests
             byte[] targetHwId = new byte[16];
             while (!isReady)
             {
+                if (isCanceled())
+                {
+                    return;
+                }
                 // The bus-enable frame is sent before each connect attempt.
                 BuslinkEnabler.Instance.SendFrame();
                 int linConfigResult = DummyDevice.lin_ConnectAnyLinConfig(targetHwId, 1);   

@@ -60,9 +60,13 @@ namespace BusLink2.Logic.Requests
 
             DateTime hb_04InitTime = DateTime.Now;
             U2lDriver.lin_UseSync(1);
-            // This loop ends only when tryIcCan succeeds.
+            // This loop ends when tryIcCan succeeds or the connect is cancelled.
             while (true)
             {
+                if (isCanceled())
+                {
+                    return;
+                }
                 sendBuslinkEnable();
 
                 if (tryIcCan())

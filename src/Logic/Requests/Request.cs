@@ -180,7 +180,7 @@ namespace BusLink2.Logic.Requests
             }
         }
 
-        protected bool isCanceled()
+        public bool isCanceled()
         {
             return m_isCanceled;
         }

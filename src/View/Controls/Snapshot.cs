@@ -143,7 +143,7 @@ namespace BusLink2.View.Controls
             }
         }
 
-        public System.Drawing.Image getImage()
+        public byte[] getImage()
         {
             // Create a memory stream
             MemoryStream fs = new MemoryStream();
@@ -155,8 +155,8 @@ namespace BusLink2.View.Controls
             // Export the chart as a PNG
             exporter.Export(this.chart.getPlotModel(), fs);
 
-            // Return an image object from the memory stream representing the PNG object
-            return System.Drawing.Image.FromStream(fs);
+            // Return the bytes of the PNG
+            return fs.ToArray();
         }
 
         // The event handler for when the user checks the checkbox that should show legends in the chart
