@@ -153,6 +153,8 @@ namespace BusLink2.Buslink2Configuration.Domain
         {
             DebugPrinter.PrintEventMessage(String.Format("{0} - Start Load Configuration Data", GetHashCode()), ConsoleColor.DarkCyan);
             InitializationState = InitializationState.LoadingConfigurationData;
+            // Every load, including the reload after an apply and a retry, counts from zero.
+            LoadingProgress = 0;
             configurationData.Load(loadConfigurationDataProgressHandler, loadConfigurationDataDoneHandler);
         }
 
