@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using BusLink2.Data;
+using BusLink2.Properties;
 
 namespace BusLink2.Logic
 {
@@ -36,6 +37,7 @@ namespace BusLink2.Logic
             frameData[7] = 255; /*PCI LSB*/
             frameData[8] = 255; /*PCI MSB*/
 
+            enhanced = Settings.Default.MagicFrameChecksumType.Equals("Enhanced");
             SubscriptionManager.Instance.Subscribe(EventType.MAGIC_FRAME_CHECKSUM_TYPE_CHANGED, (obj) =>
             {
                 enhanced = ((string)obj).Equals("Enhanced");

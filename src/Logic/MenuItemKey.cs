@@ -9,6 +9,7 @@ namespace BusLink2.Logic
         Service,
         Expert,
         Connection,
-        Settings
+        Settings,
+        CustomerView
     }
 }

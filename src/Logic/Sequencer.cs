@@ -63,6 +63,7 @@ namespace BusLink2.Logic
             SequencerStateChanged(sequencerState);
 
             keepRunning = true;
+            oldTime = DateTime.Now;
             thread = new Thread(new ThreadStart(threadFunction));
             thread.Start();
         }
@@ -278,9 +279,8 @@ namespace BusLink2.Logic
 
         private void calculateElapsedMilliseconds()
         {
-            // oldTime is DateTime.MinValue before the first pass.
             newTime = DateTime.Now;
-            elapsedMilliseconds = (newTime - oldTime).Milliseconds;
+            elapsedMilliseconds = (int)(newTime - oldTime).TotalMilliseconds;
             oldTime = newTime;
         }
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using BusLink2.Logic;
-using BusLink2.Utils;
 using System.Data;
 using BusLink2.Logic.Requests;
 using Xceed.Wpf.Toolkit;
@@ -51,8 +50,8 @@ namespace BusLink2.View
             _activeTabs = menuManager.GetSubTabsForMainTab(_currentActuator, MenuItemKey.CustomerView);
             customerData = new ObservableCollection<CfgItem>();
             dataGrid_customerData.ItemsSource = customerData;
-            List<InternalParameter> parameters = _currentActuator.GetAllInternalParameters();
-            InternalParameter internalparam = parameters.Find(x => x.Name == "BUSLINK_CUSTOMER_XML_SELECTOR");
+            List<InternalParameter_OLD> parameters = _currentActuator.GetAllInternalParameters();
+            InternalParameter_OLD internalparam = parameters.Find(x => x.Name == "BUSLINK_CUSTOMER_XML_SELECTOR");
 
             int internalparamVal = 0;
             
@@ -77,7 +76,7 @@ namespace BusLink2.View
         /// Loads "&lt;selector&gt;.xml" from XML_PATH and builds one row per cust_name entry. Each
         /// row's current value is filled in later by a queued bus read.
         /// </summary>
-        public void getAndDisplayCustData(MenuManager menuManager, InternalParameter internalparam, int internalparamVal, List<InternalParameter> parameters)
+        public void getAndDisplayCustData(MenuManager menuManager, InternalParameter_OLD internalparam, int internalparamVal, List<InternalParameter_OLD> parameters)
         {
             List<KeyValuePair<string, Dictionary<string, string>>> custConstEntries;
             customerViewXmlReader = new CustomerViewXmlReader(XML_PATH + "\\" + internalparamVal.ToString() + ".xml");
@@ -101,7 +100,7 @@ namespace BusLink2.View
 
                 DataTable dataTable_temp = new DataTable();
                 dataTable_temp.Columns.Clear();
-                Parameter param = new Parameter();
+                Parameter_OLD param = new Parameter_OLD();
 
 
 
@@ -289,7 +288,7 @@ namespace BusLink2.View
              _currentActuator.GetParameterValue(value =>
              {
                  param.Value = value;
-                 IParameter newParameter = new Parameter
+                 IParameter newParameter = new Parameter_OLD
                  {
                 
                      InternalName = param.InternalName,

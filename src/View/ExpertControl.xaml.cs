@@ -632,10 +632,10 @@ namespace BusLink2.View
             }
         }
         /// <summary>
-        /// This field is bound two-way to the monitor "Real value" checkbox. The monitor callbacks
+        /// This property is bound two-way to the monitor "Real value" checkbox. The monitor callbacks
         /// read it on every sample.
         /// </summary>
-        public bool monitorControlRealValue;
+        public bool monitorControlRealValue { get; set; }
 
         private void CheckBox_monitorRealValue_Click(object sender, RoutedEventArgs e)
         {

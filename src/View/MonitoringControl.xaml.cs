@@ -166,9 +166,8 @@ namespace BusLink2.View
 
             chart_monitor.reset();
 
-            // Removes every tab between the first and the last, which is where snapshot tabs are
-            // inserted.
-            while (tabControl_monitor.Items.Count > 2)
+            // Removes every tab after the first, which is where snapshot tabs are added.
+            while (tabControl_monitor.Items.Count > 1)
             {
                 tabControl_monitor.Items.RemoveAt(1);
             }
@@ -377,9 +376,8 @@ namespace BusLink2.View
                 usedIndexes.Remove(closedIndex);
             };
 
-            // New snapshot tabs are inserted just before the last tab, so they stay between the
-            // first and last tabs.
-            int snapshotCount = tabControl_monitor.Items.Count - 1;
+            // New snapshot tabs are added after the last tab, so they follow the real time view.
+            int snapshotCount = tabControl_monitor.Items.Count;
             tabControl_monitor.Items.Insert(snapshotCount, item);
             s.setData(chart_monitor.getVisibleData());
 

@@ -60,9 +60,12 @@ namespace BusLink2.View
 		{
 			if(!value.HasValue)
 			{
-				progressBar.Foreground = new SolidColorBrush(Colors.Red);
-				m_result = false;
-				Close();
+				this.Dispatcher.Invoke(new Action(() =>
+				{
+					progressBar.Foreground = new SolidColorBrush(Colors.Red);
+					m_result = false;
+					Close();
+				}));
 				return;
 			}
 			this.Dispatcher.Invoke(new Action(() =>

@@ -172,7 +172,7 @@ namespace BusLink2.View
 
         private void button_tare_Click(object sender, RoutedEventArgs e)
         {
-            (_currentActuator as CanActuator).LoadCellTare();
+            (_currentActuator as LeftActuator).LoadCellTare();
         }
 
         private void dataGrid_serviceRunHeader_Click(object sender, RoutedEventArgs e)

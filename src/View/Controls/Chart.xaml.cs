@@ -31,6 +31,7 @@ namespace BusLink2.View.Controls
             DoNotTranslate = false;
             LockXAxis = false;
             DataContext = m_viewModel;
+            XAxis = new Axis { Title = "Time (seconds)" };
 
             // colors keeps the length and order of DefaultColors, so axis i and series i both take
             // colors[i % colors.Count] and match.

@@ -4,7 +4,6 @@ using OxyPlot.Series;
 using OxyPlot.Wpf;
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -45,6 +44,9 @@ namespace BusLink2.View.Controls
         public Snapshot(List<Axis> axes, int index, string defaultFileName)
         {
             InitializeComponent();
+
+            // The title comes already translated
+            this.chart.DoNotTranslate = true;
 
             // Set the index and default file name
             this.index = index;

@@ -1,0 +1,34 @@
+using System.IO;
+using BusLink2.Logic;
+using Xunit;
+
+namespace BusLink2.Tests
+{
+    public class SequencerTests
+    {
+        [Fact]
+        public void SavedStepsLoadBackInOrder()
+        {
+            string fileName = Path.GetTempFileName();
+            var saved = new Sequencer(null);
+            saved.AddStep(new Step(StepType.RunOut, 1500, 80, 0.0));
+            saved.AddStep(new Step(StepType.Pause, 2000, 100, 0.0));
+            saved.AddStep(new Step(StepType.RunToPosition, 0, 50, 12.5));
+            saved.SaveSteps(fileName);
+
+            var loaded = new Sequencer(null);
+            loaded.AddStep(new Step(StepType.RunIn, 0, 100, 0.0));
+            loaded.LoadSteps(fileName);
+            File.Delete(fileName);
+
+            Assert.Equal(3, loaded.Steps.Count);
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.Equal(saved.Steps[i].Type, loaded.Steps[i].Type);
+                Assert.Equal(saved.Steps[i].Time, loaded.Steps[i].Time);
+                Assert.Equal(saved.Steps[i].Speed, loaded.Steps[i].Speed);
+                Assert.Equal(saved.Steps[i].TargetPosition, loaded.Steps[i].TargetPosition);
+            }
+        }
+    }
+}
