@@ -98,8 +98,12 @@ namespace BusLink2.View
             view_connect.Connected += OnConnect;
             view_connect.Disconnected += OnDisconnect;
 
-            // connection state
-            RequestManager.ConnectionStateUpdated += (ConnectionState connectionState) =>
+            // help page and updaters follow the selected tab
+            tabControl_main.SelectionChanged += tabControl_main_SelectionChanged;
+
+            // connection state; raised on the worker thread too (ActivateCfgRequest), so the image
+            // is set on the window's dispatcher
+            RequestManager.ConnectionStateUpdated += (ConnectionState connectionState) => Dispatcher.Invoke(() =>
             {
                 DebugPrinter.PrintEventMessage(connectionState.ToString(), ConsoleColor.Black);
 
@@ -118,7 +122,7 @@ namespace BusLink2.View
 
                         break;
                 }
-            };
+            });
         }
 
         private void SetTabsInDisconnectedState()
@@ -316,8 +320,9 @@ namespace BusLink2.View
             view_settings.Disconnect();
             view_connect.SetTabDisconnected();
 
-            // SelectedIndex counts TabItems in XAML declaration order (configure 0 … settings 4,
-            // connection 5), so reordering the XAML changes which tab this selects.
+            // SelectedIndex counts the left tabs in XAML order (configure 0 … expert 3), then the
+            // right tabs in reverse XAML order (connection 4, settings 5), so reordering the XAML
+            // changes which tab this selects.
             tabControl_main.SelectedIndex = 4;
 
         }
@@ -328,7 +333,7 @@ namespace BusLink2.View
 
             // Text is built as run state, then end-of-stroke, then overload, joined by " - ", e.g.
             // "Stopped - EOS out".
-            if (runStatus == RunStatusState.STOPPED)
+            if (runStatus == RunStatusState.IDLE)
             {
                 runStatusValue = runStatusValue + UILanguage.getTranslation("ACTUATOR_STATUS_STOPPED");
             }
@@ -349,7 +354,7 @@ namespace BusLink2.View
             {
                 runStatusValue = runStatusValue + string.Format(" - {0}", UILanguage.getTranslation("ACTUATOR_STATUS_EOS_IN"));
             }
-            else if (eos == EosState.UNKNOWN)
+            else if (eos == EosState.NONE)
             {
                 runStatusValue = runStatusValue ?? "";
             }
