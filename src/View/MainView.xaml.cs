@@ -320,9 +320,9 @@ namespace BusLink2.View
             view_settings.Disconnect();
             view_connect.SetTabDisconnected();
 
-            // SelectedIndex counts the left tabs in XAML order (configure 0 … expert 3), then the
-            // right tabs in reverse XAML order (connection 4, settings 5), so reordering the XAML
-            // changes which tab this selects.
+            // SelectedIndex counts the tabs as they stand on screen (configure 0 … expert 3, then
+            // the mirrored right tabs: settings 4, connection 5), so reordering the XAML changes
+            // which tab this selects.
             tabControl_main.SelectedIndex = 4;
 
         }
