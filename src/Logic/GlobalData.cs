@@ -6,7 +6,7 @@ namespace BusLink2.Logic
     /// </summary>
     public static class GlobalData
     {
-        public static string Version { get; set; } = typeof(GlobalData).Assembly.GetName().Version.ToString(3);
+        public static string Version { get; } = typeof(GlobalData).Assembly.GetName().Version.ToString(3);
 
         /// <summary>Set on the worker thread by the connect request.</summary>
         public static volatile string HardwareId;

@@ -21,7 +21,6 @@ namespace BusLink2.Logic
                 _timer?.Dispose();
                 _request = request;
                 _priority = priority;
-                request.setLock(false);
                 enqueue(request);
                 _timer = new Timer(tick, request, intervalMs, intervalMs);
             }
