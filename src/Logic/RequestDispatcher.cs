@@ -5,7 +5,7 @@ using System.Threading;
 namespace BusLink2.Logic
 {
     /// <summary>
-    /// Runs the queued requests one at a time on one background worker. A long request hands the
+    /// Runs the queued requests one at a time on one worker thread. A long request hands the
     /// worker to short ones between its steps (dispatchIntermediateRequest). Cancelling is
     /// cooperative: the request is told through Request.cancel() and checks isCanceled().
     /// </summary>
@@ -16,6 +16,7 @@ namespace BusLink2.Logic
         private static volatile bool _isWaiting = true;
         private static volatile bool _verbose;
         private static volatile Request _currentRequest;
+        private static Request[] _queuedAtStop = new Request[0];
         private static long _lastTimestampTicks = DateTime.Now.Ticks;
 
         public static void start()
@@ -23,13 +24,19 @@ namespace BusLink2.Logic
             if (_thread != null && _thread.IsAlive)
                 return;
             _isRunning = true;
-            _thread = new Thread(threadFunction) { IsBackground = true, Name = "RequestDispatcher" };
+            // A foreground thread, so the process lets it finish the requests queued at stop.
+            _thread = new Thread(threadFunction) { IsBackground = false, Name = "RequestDispatcher" };
             _thread.Start();
         }
 
-        /// <summary>Stops the worker after its current request; wait blocks until it has ended.</summary>
+        /// <summary>
+        /// Stops the worker after its current request and the requests queued by now (such as a
+        /// stop and a disconnect); later ones are not run. wait blocks until it has ended.
+        /// </summary>
         public static void stop(bool wait)
         {
+            if (_isRunning)
+                _queuedAtStop = RequestQueue.takeAll();
             _isRunning = false;
             RequestQueue.RequestAvailable.Set();
             if (wait && _thread != null && _thread != Thread.CurrentThread)
@@ -98,6 +105,9 @@ namespace BusLink2.Logic
                 _currentRequest = null;
                 _isWaiting = true;
             }
+            foreach (Request request in _queuedAtStop)
+                execute(request);
+            _currentRequest = null;
         }
 
         private static void execute(Request request)

@@ -84,6 +84,18 @@ namespace BusLink2.Logic
             }
         }
 
+        /// <summary>Takes every queued request, in the order they would be taken.</summary>
+        internal static Request[] takeAll()
+        {
+            lock (_lock)
+            {
+                var taken = new List<Request>();
+                for (Request request = dequeue(); request != null; request = dequeue())
+                    taken.Add(request);
+                return taken.ToArray();
+            }
+        }
+
         /// <summary>The request that would be taken next, or null.</summary>
         internal static Request peek()
         {

@@ -81,7 +81,7 @@ namespace BusLink2.View
             _expertMode.ExpertModeUpdated += ShowHideExpertTab;
 
             // Go to a disconnect state
-            SetTabsInDisconnectedState();
+            DisconnectTopLevelGui();
 
             Title = string.Format("{0}{1}", Title, GlobalData.Version);
             // hide beta message box
@@ -152,8 +152,7 @@ namespace BusLink2.View
 
             ConnectGui();
 
-            // Same index rule as in DisconnectGui: this depends on the declaration order of the
-            // TabItems.
+            // Same index rule as in DisconnectGui: index 4 is the connection tab.
             tabControl_main.SelectedIndex = 4;
 
             _currentActuator.Connected();
@@ -320,9 +319,9 @@ namespace BusLink2.View
             view_settings.Disconnect();
             view_connect.SetTabDisconnected();
 
-            // SelectedIndex counts the tabs as they stand on screen (configure 0 … expert 3, then
-            // the mirrored right tabs: settings 4, connection 5), so reordering the XAML changes
-            // which tab this selects.
+            // SelectedIndex counts the left tabs, then the right tabs mirrored (configure 0 …
+            // expert 3, connection 4, settings 5), so reordering the XAML changes which tab this
+            // selects.
             tabControl_main.SelectedIndex = 4;
 
         }

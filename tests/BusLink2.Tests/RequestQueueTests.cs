@@ -1,6 +1,6 @@
 using BusLink2.Logic;
 using BusLink2.Logic.Requests;
-using System.Collections.Generic;
+using System.Threading;
 using Xunit;
 
 namespace BusLink2.Tests
@@ -10,12 +10,21 @@ namespace BusLink2.Tests
     {
         private static Request request() => new BlockingRequest(response => { }, 1);
 
-        private static List<Request> drain()
+        private static Request[] drain() => RequestQueue.takeAll();
+
+        /// <summary>Holds the worker until its gate opens, and tells whether it ran.</summary>
+        private class Probe : Request
         {
-            var taken = new List<Request>();
-            for (Request next = RequestQueue.dequeue(); next != null; next = RequestQueue.dequeue())
-                taken.Add(next);
-            return taken;
+            public readonly ManualResetEventSlim Gate = new ManualResetEventSlim(true);
+            public volatile bool Ran;
+
+            public Probe() : base(null, false) { }
+
+            protected override void onExecute()
+            {
+                Gate.Wait();
+                Ran = true;
+            }
         }
 
         [Fact]
@@ -63,6 +72,27 @@ namespace BusLink2.Tests
             RequestQueue.enqueuePrioritized(urgent, 0);
 
             Assert.Equal(new[] { urgent, stop, run }, drain());
+        }
+
+        [Fact]
+        public void AStoppedDispatcherRunsWhatWasQueuedAndNothingLater()
+        {
+            RequestQueue.clear();
+            Probe running = new Probe(), disconnect = new Probe(), late = new Probe();
+            running.Gate.Reset();
+            RequestDispatcher.start();
+            RequestQueue.enqueue(running);
+            SpinWait.SpinUntil(() => RequestDispatcher.getCurrentRequest() == running, 5000);
+
+            RequestQueue.enqueuePrioritized(disconnect);
+            RequestDispatcher.stop(false);
+            RequestQueue.enqueuePrioritized(late);
+            running.Gate.Set();
+            RequestDispatcher.stop(true);
+
+            Assert.True(disconnect.Ran);
+            Assert.False(late.Ran);
+            RequestQueue.clear();
         }
 
         [Fact]
