@@ -20,8 +20,8 @@ namespace BusLink2.View
         private Action<int> m_callback;
 
         /// <summary>
-        /// The Tag string becomes the button caption through the XAML binding. A null btn2 or btn3
-        /// hides that button while keeping its layout space.
+        /// The Tag string is a text tag; the XAML binding shows its text (TagConverter) as the
+        /// button caption. A null btn2 or btn3 hides that button while keeping its layout space.
         /// </summary>
         public CustomMessageBox(string btn1, string btn2 = null, string btn3 = null)
         {
