@@ -1,5 +1,6 @@
 // Stand-in for OxyPlot.Wpf, which no registry here serves for this framework. PlotView is a
-// plain control that holds the model (the WPF renderer is not rebuilt); the exporters hand on
+// plain control that holds the model, attaches itself to it and updates it on every
+// InvalidatePlot, but draws nothing (the WPF renderer is not rebuilt); the exporters hand on
 // to OxyPlot.SkiaSharp (PNG) and OxyPlot.Core (SVG).
 using System.IO;
 using System.Windows;
@@ -10,16 +11,44 @@ using System.Windows.Markup;
 
 namespace OxyPlot.Wpf
 {
-    public class PlotView : Control
+    public class PlotView : Control, IPlotView
     {
         public static readonly DependencyProperty ModelProperty = DependencyProperty.Register(
-            nameof(Model), typeof(PlotModel), typeof(PlotView), new PropertyMetadata(null));
+            nameof(Model), typeof(PlotModel), typeof(PlotView), new PropertyMetadata(null, ModelChanged));
 
         public PlotModel Model
         {
             get => (PlotModel)GetValue(ModelProperty);
             set => SetValue(ModelProperty, value);
         }
+
+        private static void ModelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((IPlotModel)e.OldValue)?.AttachPlotView(null);
+            ((IPlotModel)e.NewValue)?.AttachPlotView((PlotView)d);
+            ((PlotView)d).InvalidatePlot(true);
+        }
+
+        /// <summary>Updates the model, as the real view does before it draws.</summary>
+        public void InvalidatePlot(bool updateData = true)
+        {
+            PlotModel model = Model;
+            if (model == null)
+                return;
+            lock (model.SyncRoot)
+                ((IPlotModel)model).Update(updateData);
+        }
+
+        public PlotModel ActualModel => Model;
+        Model IView.ActualModel => Model;
+        public IController ActualController => null;
+        public OxyRect ClientArea => new OxyRect(0, 0, ActualWidth, ActualHeight);
+        public void SetCursorType(CursorType cursorType) { }
+        public void HideZoomRectangle() { }
+        public void ShowZoomRectangle(OxyRect rectangle) { }
+        public void HideTracker() { }
+        public void ShowTracker(TrackerHitResult trackerHitResult) { }
+        public void SetClipboardText(string text) { }
 
         public void ResetAllAxes()
         {

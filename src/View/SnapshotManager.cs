@@ -41,7 +41,8 @@ namespace BusLink2.View
 
         /// <summary>
         /// Writes the snapshot added last into the auto-log folder under the given name; the name's
-        /// ending (Settings.AutoLogFileType) gives the type.
+        /// ending (Settings.AutoLogFileType) gives the type. The snapshot is then removed, so it
+        /// is neither kept nor in the PDF report.
         /// </summary>
         public static void generateLog(string fileName)
         {
@@ -52,16 +53,23 @@ namespace BusLink2.View
                     return;
                 snapshot = _snapshots[_snapshots.Count - 1];
             }
-            string folder = Environment.ExpandEnvironmentVariables(Settings.Default.AutoLogFilePath);
-            Directory.CreateDirectory(folder);
-            using (FileStream fs = File.Create(Path.Combine(folder, fileName)))
+            try
             {
-                if (fileName.EndsWith(".png"))
-                    snapshot.savePng(fs);
-                else if (fileName.EndsWith(".svg"))
-                    snapshot.saveSvg(fs);
-                else
-                    snapshot.saveCsv(fs, 1);
+                string folder = Environment.ExpandEnvironmentVariables(Settings.Default.AutoLogFilePath);
+                Directory.CreateDirectory(folder);
+                using (FileStream fs = File.Create(Path.Combine(folder, fileName)))
+                {
+                    if (fileName.EndsWith(".png"))
+                        snapshot.savePng(fs);
+                    else if (fileName.EndsWith(".svg"))
+                        snapshot.saveSvg(fs);
+                    else
+                        snapshot.saveCsv(fs, 1);
+                }
+            }
+            finally
+            {
+                removeSnapshot(snapshot);
             }
         }
     }

@@ -1,4 +1,5 @@
 using BusLink2.Buslink2Configuration.Domain;
+using System.Globalization;
 using Xunit;
 
 namespace BusLink2.Tests
@@ -67,6 +68,26 @@ namespace BusLink2.Tests
             string text = formatter.Format(200);
             Assert.Equal("0xC8", text);
             Assert.Equal(200, formatter.FormatBack(text));
+        }
+
+        [Theory]
+        [InlineData("en-US")]
+        [InlineData("de-DE")]
+        public void FormatterReadsBackWhatItWritesAndEitherDecimalSign(string cultureName)
+        {
+            CultureInfo previous = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo(cultureName);
+            try
+            {
+                var formatter = new PercentFormatter();
+                Assert.Equal(12.5, formatter.FormatBack(formatter.Format(12.5)));
+                Assert.Equal(2.5, formatter.FormatBack("2.5 %"));
+                Assert.Equal(2.5, formatter.FormatBack("2,5 %"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = previous;
+            }
         }
     }
 }

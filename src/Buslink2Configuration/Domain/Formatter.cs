@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace BusLink2.Buslink2Configuration.Domain
 {
     /// <summary>
@@ -25,9 +27,10 @@ namespace BusLink2.Buslink2Configuration.Domain
         public double FormatBack(string str)
         {
             if (!string.IsNullOrEmpty(suffix)) {
-                // The dot becomes a comma before parsing, which suits cultures using a decimal
-                // comma.
-                str = str.Replace(".", ",").Replace(suffix, "");
+                // A dot and a comma both become the current culture's decimal separator before
+                // parsing, so "2.5" and "2,5" read alike under any culture.
+                string separator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+                str = str.Replace(suffix, "").Replace(".", separator).Replace(",", separator);
             }
             return double.TryParse(str, out double parsedValue) ? parsedValue : currentValue;
         }

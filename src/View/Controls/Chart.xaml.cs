@@ -390,6 +390,8 @@ namespace BusLink2.View.Controls
         public ViewModel()
         {
             Model = new PlotModel();
+            // OxyPlot draws legends only from Model.Legends; IsLegendVisible shows or hides it.
+            Model.Legends.Add(new OxyPlot.Legends.Legend());
         }
 
         public void reset()
