@@ -305,6 +305,7 @@ namespace BusLink2.Logic
             var result = (ObservableCollection<Step>)xmlSerializer.Deserialize(streamReader);
             streamReader.Close();
             Steps.Clear();
+            sequencerEvents.Enqueue(SequencerEvent.STEPS_CHANGED);
             foreach (var step in result)
             {
                 // This goes through AddStep so each step gets the Actuator and raises

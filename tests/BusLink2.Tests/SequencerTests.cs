@@ -1,4 +1,5 @@
 using System.IO;
+using System.Threading;
 using BusLink2.Logic;
 using Xunit;
 
@@ -28,6 +29,30 @@ namespace BusLink2.Tests
                 Assert.Equal(saved.Steps[i].Time, loaded.Steps[i].Time);
                 Assert.Equal(saved.Steps[i].Speed, loaded.Steps[i].Speed);
                 Assert.Equal(saved.Steps[i].TargetPosition, loaded.Steps[i].TargetPosition);
+            }
+        }
+
+        [Fact]
+        public void AStepFileWithNoStepsLeavesNothingToStart()
+        {
+            string fileName = Path.GetTempFileName();
+            new Sequencer(null).SaveSteps(fileName);
+            var sequencer = new Sequencer(null);
+            var state = SequencerState.NO_STEPS;
+            sequencer.SequencerStateChanged += newState => state = newState;
+            sequencer.SequencerInformationChanged += (cycles, text) => { };
+            sequencer.AddStep(new Step(StepType.RunOut, 1500, 80, 0.0));
+            sequencer.Init();
+            try
+            {
+                Assert.True(SpinWait.SpinUntil(() => state == SequencerState.IDLE, 5000));
+                sequencer.LoadSteps(fileName);
+                Assert.True(SpinWait.SpinUntil(() => state == SequencerState.NO_STEPS, 5000));
+            }
+            finally
+            {
+                sequencer.Deinit();
+                File.Delete(fileName);
             }
         }
     }
