@@ -22,25 +22,30 @@ namespace OxyPlot.Wpf
             set => SetValue(ModelProperty, value);
         }
 
+        // Kept outside the dependency property, which only the window's thread may read, because
+        // the chart updater invalidates the plot from its own thread.
+        private volatile PlotModel actualModel;
+
         private static void ModelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ((IPlotModel)e.OldValue)?.AttachPlotView(null);
             ((IPlotModel)e.NewValue)?.AttachPlotView((PlotView)d);
+            ((PlotView)d).actualModel = (PlotModel)e.NewValue;
             ((PlotView)d).InvalidatePlot(true);
         }
 
         /// <summary>Updates the model, as the real view does before it draws.</summary>
         public void InvalidatePlot(bool updateData = true)
         {
-            PlotModel model = Model;
+            PlotModel model = actualModel;
             if (model == null)
                 return;
             lock (model.SyncRoot)
                 ((IPlotModel)model).Update(updateData);
         }
 
-        public PlotModel ActualModel => Model;
-        Model IView.ActualModel => Model;
+        public PlotModel ActualModel => actualModel;
+        Model IView.ActualModel => actualModel;
         public IController ActualController => null;
         public OxyRect ClientArea => new OxyRect(0, 0, ActualWidth, ActualHeight);
         public void SetCursorType(CursorType cursorType) { }
