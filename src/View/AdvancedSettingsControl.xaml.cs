@@ -69,12 +69,12 @@ namespace BusLink2.View
 
         private void TextBox_failedRequests_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // Only one or more digits pass, so an empty box or "-1" turns red and the last valid
-            // count stays pending. Zero is accepted.
-            if (Regex.IsMatch(textBox_failedRequests.Text, "^[0-9]+$"))
+            // Only one or more digits that fit the count pass, so an empty box, "-1" or a too large
+            // number turns red and the last valid count stays pending. Zero is accepted.
+            if (Regex.IsMatch(textBox_failedRequests.Text, "^[0-9]+$") && uint.TryParse(textBox_failedRequests.Text, out uint count))
             {
                 textBox_failedRequests.Background = Brushes.White;
-                failedRequests = uint.Parse(textBox_failedRequests.Text);
+                failedRequests = count;
                 checkForChanges();
             }
             else
@@ -151,10 +151,10 @@ namespace BusLink2.View
         {
             // Same digit-only rule as the failed-request count; an invalid interval keeps the last
             // valid value and does not trigger a change check.
-            if (Regex.IsMatch(textBox_autoLogSaveInterval.Text, "^[0-9]+$"))
+            if (Regex.IsMatch(textBox_autoLogSaveInterval.Text, "^[0-9]+$") && int.TryParse(textBox_autoLogSaveInterval.Text, out int interval))
             {
                 textBox_autoLogSaveInterval.Background = Brushes.White;
-                autoLogSaveInterval = int.Parse(textBox_autoLogSaveInterval.Text);
+                autoLogSaveInterval = interval;
                 checkForChanges();
             }
             else
