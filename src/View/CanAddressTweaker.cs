@@ -22,14 +22,14 @@ namespace BusLink2.View {
             string unitTag = (string)((ComboBoxItem)comboBox.SelectedItem).Tag;
             if (unitTag == "UNIT_HEX") {
                 // Hex values can't be retrieved by upDown.Value since they contain non-digits
-                if (Regex.IsMatch(upDown.Text, "^(0x)?[0-9|A-F|a-f]{1,2}$")) {
+                if (Regex.IsMatch(upDown.Text, "^(0x)?[0-9A-Fa-f]{1,2}$")) {
                     // The optional 0x prefix is stripped before parsing, so "0x1F" and "1F" both
                     // give 31.
                     double value = Int32.Parse(upDown.Text.Replace("0x", ""), System.Globalization.NumberStyles.HexNumber);
                     UnappliedValue = BusLink2.Logic.Units.unitToNative(unitTag, value, Minimum, Maximum, CurrentActuator);
                 }
             }
-            else {
+            else if (upDown.Value.HasValue) {
                 double value = upDown.Value.Value;
                 UnappliedValue = BusLink2.Logic.Units.unitToNative(unitTag, value, Minimum, Maximum, CurrentActuator);
             }
