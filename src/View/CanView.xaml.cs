@@ -98,7 +98,8 @@ namespace BusLink2.View
 
             // Both loads report back through callbacks; each one clears the pending list, so
             // changes queued before loading are dropped.
-            canActuator.LoadBitRate((bitRate) => onBitRateLoaded(bitRate));
+            if (canActuator.BitRateSupported)
+                canActuator.LoadBitRate((bitRate) => onBitRateLoaded(bitRate));
             canActuator.LoadCanType((interfaceSelection) => onCanTypeLoaded(interfaceSelection));
         }
 
@@ -296,9 +297,6 @@ namespace BusLink2.View
         #region Import
         public override void Import(Configuration configuration)
         {
-            if (configuration.Contains(ConfigParameters.CanAddress, actuator))
-                tweak_canAddress.UnappliedValue = int.Parse(configuration.GetValue(ConfigParameters.CanAddress, actuator));
-
             if (configuration.Contains(ConfigParameters.CanBitRate, actuator))
             {
                 comboBox_bitRates.SelectedValue = int.Parse(configuration.GetValue(ConfigParameters.CanBitRate, actuator));
@@ -308,13 +306,16 @@ namespace BusLink2.View
                 comboBox_bitRates_SelectionChanged(null, null);
             }
 
-            // Done last because a type change overwrites the address with the protocol default,
-            // replacing any imported address.
+            // Done before the address because the type handler overwrites the address with the
+            // device address or the protocol default; the imported address then replaces it.
             if (configuration.Contains(ConfigParameters.CanType, actuator))
             {
                 comboBox_canTypes.SelectedValue = int.Parse(configuration.GetValue(ConfigParameters.CanType, actuator));
                 ComboBox_canTypes_SelectionChanged(null, null);
             }
+
+            if (configuration.Contains(ConfigParameters.CanAddress, actuator))
+                tweak_canAddress.UnappliedValue = int.Parse(configuration.GetValue(ConfigParameters.CanAddress, actuator));
         }
         #endregion
     }
