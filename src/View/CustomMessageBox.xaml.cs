@@ -55,7 +55,8 @@ namespace BusLink2.View
         /// </summary>
         public void showNonBlockingDialog(string title, string message, System.Drawing.Icon icon, Action<int> callback = null)
         {
-            handleParams(title, message, icon, callback, true);
+            // The callback runs once after ShowDialog returns, so the Closed handler gets none.
+            handleParams(title, message, icon, null, true);
             Application.Current.Dispatcher.BeginInvoke(new Action(() => {
                 try
                 {
