@@ -269,9 +269,9 @@ namespace BusLink2.View
                 Console.WriteLine((sender as ComboBox).SelectedItem);
                 DependencyObject obj = sender as DependencyObject;
 
-                // Typed text comes from the editable ComboBox's inner TextBox, so the raw input
-                // and the shown value are the same string.
-                string rawInput = (e.Source as TextBox).Text;
+                // Typed text is the editable ComboBox's text, so the raw input and the shown value
+                // are the same string.
+                string rawInput = (sender as ComboBox).Text;
                 // Walks up the visual tree to the DataGridRow to find which CfgItem the edited
                 // ComboBox belongs to.
                 while (obj != null && !(obj is DataGridRow))
@@ -386,8 +386,9 @@ namespace BusLink2.View
                     // example, with 3 bytes the value 0x012345 becomes two words, 0x2345 at the
                     // base address and 0x0001 at the next one.
                     int byteCount = ((cfgItem.Bytes + 1) / 2);
+                    // A uint fills at most two words, so any higher words stay zero.
                     ushort[] data = new ushort[byteCount];
-                    for (int i = 0; i < byteCount; i++)
+                    for (int i = 0; i < byteCount && i < 2; i++)
                     {
                         data[i] = (ushort)(parsedValue >> (i * 16) & 0xFFFF);
                     }
@@ -452,11 +453,11 @@ namespace BusLink2.View
                 int offset = cfgItem.Bus_link_addr;
                 ushort enumVal = ushort.Parse(newValue);
                 ushort[] data = new ushort[] { enumVal };
-                sendData(cfgItem, data, newValue);
+                sendData(cfgItem, data, cfgItem.EnumDic[newValue]);
             } else
             {
                 DialogManager.ShowFailedDialog("ERROR", "CUSTOMER_VIEW_INVALID_ENUM", true);
-                cfgItem.Values[0] = cfgItem.CurrentVal;
+                cfgItem.SelectedIndex = cfgItem.Values.IndexOf(cfgItem.CurrentVal);
             }
         }
 
@@ -497,14 +498,21 @@ namespace BusLink2.View
             // replaced once every word has been answered without error.
             requests.Add(new FunctionRequest(result =>
             {
+                // An enum dropdown keeps its options; only the shown text is stored, or the
+                // selection is put back on failure.
                 if (succesAll)
                 {
-                    cfgItem.Values[0] = cfgItem.CurrentVal = valueToSet;
+                    cfgItem.CurrentVal = valueToSet;
+                    if (!cfgItem.Selection)
+                        cfgItem.Values[0] = valueToSet;
                 }
                 else
                 {
                     DialogManager.ShowFailedDialog("ERROR", "CUSTOMER_VIEW_VALUE_NOT_SET", true);
-                    cfgItem.Values[0] = cfgItem.CurrentVal;
+                    if (cfgItem.Selection)
+                        cfgItem.SelectedIndex = cfgItem.Values.IndexOf(cfgItem.CurrentVal);
+                    else
+                        cfgItem.Values[0] = cfgItem.CurrentVal;
                 }
             }
             ));
