@@ -37,7 +37,12 @@ namespace BusLink2.View
         {
             if (configuration.Contains(ConfigParameters.ParallelMode, actuator))
             {
-                tweak_parallelActuatorCount.UnappliedValue = int.Parse(configuration.GetValue(ConfigParameters.ParallelMode, actuator));
+                int parallelMode = int.Parse(configuration.GetValue(ConfigParameters.ParallelMode, actuator));
+                // The checkbox, maximum and visibility follow the imported value first, so a value
+                // above 8 (off) is not clamped to 8.
+                checkBox_enableParallel.IsChecked = parallelMode <= 8;
+                CheckBox_enableParallel_Click(null, null);
+                tweak_parallelActuatorCount.UnappliedValue = parallelMode;
             }
         }
 
