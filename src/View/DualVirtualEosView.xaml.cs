@@ -31,6 +31,7 @@ namespace BusLink2.View
 
         public override void Disconnect()
         {
+            actuator.PositionLostUpdated -= OnPositionLostUpdated;
             base.Disconnect();
         }
 

@@ -30,7 +30,6 @@ namespace BusLink2.View
             tweak_veosOut.InitTweaker(ConfigParameters.VirtualLimitOut, actuator, 0, 1);
             tweak_veosOut.ValueLoaded += veosOutLoaded;
             tweakers.Add(tweak_veosOut);
-            StrokeLengthUpdated();
             actuator.PositionLostUpdated += OnPositionLostUpdated;
             // The view starts on the In side. A nonzero loaded Out value then switches it through
             // veosOutLoaded.
@@ -38,6 +37,9 @@ namespace BusLink2.View
             radioButton_veosIn.IsChecked = true;
             button_setVeosIn.IsEnabled = true;
             button_setVeosOut.IsEnabled = true;
+            // Loaded only once the In side is chosen, so choosing it does not reset a loaded Out
+            // value.
+            StrokeLengthUpdated();
         }
 
         private void veosInLoaded(ParameterTweaker tweaker, int value)
@@ -73,6 +75,7 @@ namespace BusLink2.View
             // These handlers are detached here so they do not stay attached after disconnect.
             tweak_veosIn.ValueLoaded -= veosInLoaded;
             tweak_veosOut.ValueLoaded -= veosOutLoaded;
+            actuator.PositionLostUpdated -= OnPositionLostUpdated;
             base.Disconnect();
         }
 
