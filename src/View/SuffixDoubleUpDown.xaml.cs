@@ -68,9 +68,9 @@ namespace BusLink2.View
 
         protected override string ConvertValueToText()
         {
-            // A suffix containing "0x" makes the text show only the suffix and hide the value. The
-            // suffix is not checked for null here, so a control without a suffix throws.
-            if (Suffix.Contains("0x"))
+            // A suffix containing "0x" makes the text show only the suffix and hide the value. A
+            // control without a suffix shows the value alone.
+            if (Suffix != null && Suffix.Contains("0x"))
             {
                 return Suffix + " ";
             }
