@@ -41,7 +41,7 @@ namespace BusLink2.View
                     m_initialIndexSet = false;
                     m_leftTabControl.SelectedIndex = value;
                 }
-                else if (value >= leftTabCount && value - leftTabCount <= rightTabCount)
+                else if (value >= leftTabCount && value - leftTabCount < rightTabCount)
                 {
                     m_initialIndexSet = false;
                     // The combined index counts the left tabs, then the right tabs in reverse
@@ -111,6 +111,10 @@ namespace BusLink2.View
                 m_topControl = m_rightTabControl;
             }
             else {
+                // The expanded left goes behind, so the collapsed right header strip stays
+                // clickable.
+                Panel.SetZIndex(m_rightTabControl, 0);
+                Panel.SetZIndex(m_leftTabControl, -1);
                 colapseRight();
                 expandLeft();
                 m_topControl = m_leftTabControl;
