@@ -21,11 +21,11 @@ namespace BusLink2.View
         /// <summary>
         /// Gets or sets the maximum value for the control.
         /// </summary>
-        public int Maximum { get => (int)slider.Maximum; set { if (Value > value) { Value = value; } slider.Maximum = value; } }
+        public int Maximum { get => (int)slider.Maximum; set { if (Value > value) { Value = value; } slider.Maximum = value; updateThumb(); updateDefaultThumb(); } }
         /// <summary>
         /// Gets or sets the minimum value for the control.
         /// </summary>
-        public int Minimum { get => (int)slider.Minimum; set { if (Value < value) { Value = value; } slider.Minimum = value; } }
+        public int Minimum { get => (int)slider.Minimum; set { if (Value < value) { Value = value; } slider.Minimum = value; updateThumb(); updateDefaultThumb(); } }
         /// <summary>
         /// Gets or sets the value of the slider.
         /// </summary>
