@@ -165,7 +165,9 @@ namespace BusLink2.View.Controls
                 // to the series in addSeries, which uses the series count, so YAxes and Series
                 // must stay in the same order.
                 axis.Key = i.ToString();
-                this.getPlotModel().Axes.Add(m_yAxes[i]);
+                // A second run (e.g. FinishXaml) finds the axis already in the model.
+                if (!this.getPlotModel().Axes.Contains(axis))
+                    this.getPlotModel().Axes.Add(m_yAxes[i]);
             }
             // Re-Draw the axes
             update();
@@ -189,10 +191,13 @@ namespace BusLink2.View.Controls
         {
             // Only the points are dropped. Series, axes and keys stay, so later addPoint calls
             // continue on the same lines.
-            foreach (var series in m_viewModel.Model.Series)
+            lock (m_viewModel.Model.SyncRoot)
             {
-                if (series is LineSeries line)
-                    line.Points.Clear();
+                foreach (var series in m_viewModel.Model.Series)
+                {
+                    if (series is LineSeries line)
+                        line.Points.Clear();
+                }
             }
 
             m_viewModel.Model.InvalidatePlot(true);
@@ -482,10 +487,9 @@ namespace BusLink2.View.Controls
         {
             lock (Model.SyncRoot)
             {
-                // When no limits are set these are NaN. Every comparison then fails, so all points
-                // are returned.
-                double left = m_xAxis.Minimum;
-                double right = m_xAxis.Maximum;
+                // The actual range is the one last drawn, including the user's zoom or pan.
+                double left = m_xAxis.ActualMinimum;
+                double right = m_xAxis.ActualMaximum;
 
                 var result = new List<DataPoint>[Model.Series.Count];
                 for (int i = 0; i < Model.Series.Count; i++)
