@@ -121,8 +121,8 @@ namespace BusLink2.View.Controls
                 // Get the path+file+extension
                 string fullName = result.FileName;
 
-                // Create the file
-                FileStream fs = File.Create(fullName);
+                // Create the file; it is closed even when saving throws
+                using FileStream fs = File.Create(fullName);
 
                 // Save the file depending on the extension
                 if (fullName.EndsWith(".png"))
@@ -217,7 +217,8 @@ namespace BusLink2.View.Controls
             else
                 textToWrite = generateUngroupedCsv();
 
-            // Save the string to the file
+            // Save the string to the file, after the byte order mark that marks it as UTF-16
+            fs.Write(Encoding.Unicode.GetPreamble(), 0, Encoding.Unicode.GetPreamble().Length);
             fs.Write(Encoding.Unicode.GetBytes(textToWrite), 0, Encoding.Unicode.GetByteCount(textToWrite));
         }
 
@@ -270,6 +271,9 @@ namespace BusLink2.View.Controls
                     maxPointCountId = i;
                 }
             }
+
+            // Without a titled series holding points there are no rows to write
+            if (rawData.Count == 0) return csv + "\n";
 
             /* Start by copying the first column into the sortedRawData list */
             for (int i = 0; i < rawData[maxPointCountId].Value.Count; i++)
