@@ -341,7 +341,8 @@ namespace BusLink2.View
         /// </summary>
         private void dataGrid_expertParameters_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
-            if (e.Column.DisplayIndex != 3)
+            // A cancelled edit (Escape) sends nothing; the cell reverts by itself.
+            if (e.Column.DisplayIndex != 3 || e.EditAction == DataGridEditAction.Cancel)
             {
                 return;
             }
@@ -354,7 +355,7 @@ namespace BusLink2.View
             // An empty entry is not sent. Instead the current value is re-read from the device.
             if (data == null || data == "")
             {
-                // revert as user just deleted the value. This also catches cancelling of editing with esc.
+                // revert as user just deleted the value.
                 _currentActuator.GetParameterValue((value) =>
                 {
                     param.Value = value;
@@ -395,7 +396,7 @@ namespace BusLink2.View
                             // Fetch new value from device
                             _currentActuator.GetParameterValue((value) =>
                             {
-                                int indexToEdit = 0;
+                                int indexToEdit = -1;
                                 for (int i = 0; i < _expertItems.Count; i++)
                                 {
                                     if (_expertItems[i] == param)
@@ -406,8 +407,9 @@ namespace BusLink2.View
                                 }
                                 // The row is rebuilt from the device's answer, keeping the
                                 // checkbox state. RealValue is not filled in here, so it stays
-                                // empty until the next load.
-                                _expertItems[indexToEdit] = new Parameter_OLD { InternalName = param.InternalName, Address = param.Address, Value = value, IsChecked = param.IsChecked };
+                                // empty until the next load. A row replaced meanwhile is left as it is.
+                                if (indexToEdit >= 0)
+                                    _expertItems[indexToEdit] = new Parameter_OLD { InternalName = param.InternalName, Address = param.Address, Value = value, IsChecked = param.IsChecked };
                             }, param.InternalName, -1);
                         }
                     },
