@@ -26,7 +26,7 @@ namespace BusLink2.View
         private bool keepRunning;
         /// <summary>
         /// Starts true so the first loop pass issues a poll round; it is set back to true only when
-        /// the last reply of a round has arrived with a value.
+        /// the last reply of a round has arrived.
         /// </summary>
         private bool allParametersUpdated = true;
         /// <summary>
@@ -37,7 +37,7 @@ namespace BusLink2.View
 
         /// <summary>
         /// Count of requested values whose callbacks have not yet run; incremented before each
-        /// request and decremented in its callback.
+        /// request and decremented in its callback, atomically, as the two run on different threads.
         /// </summary>
         private int numberOfParametersBeingLoaded;
 
@@ -247,8 +247,10 @@ namespace BusLink2.View
             {
                 if (allParametersUpdated)
                 {
-                    LoadServiceParameters();
+                    // Cleared before the requests go out, so replies that all arrive before
+                    // LoadServiceParameters returns can set it again.
                     allParametersUpdated = false;
+                    LoadServiceParameters();
                 }
                 autoResetEvent.WaitOne(UPDATE_INTERVAL);
             }
@@ -272,26 +274,25 @@ namespace BusLink2.View
             for (int i = 0; i < parameterList.Count; i++)
             {
                 FormattedParameter param = parameterList[i];
-                numberOfParametersBeingLoaded++;
+                Interlocked.Increment(ref numberOfParametersBeingLoaded);
                 _currentActuator.GetParameterValue((int? value) =>
                     {
-                        // A null reply still lowers the count but never refreshes the grids or
-                        // sets allParametersUpdated, so that round is not redone by the thread.
-                        numberOfParametersBeingLoaded--;
+                        // A null reply keeps the parameter's old value but still counts, so the
+                        // last reply of the round always refreshes the grids and ends the round.
                         if (value != null)
                         {
                             param.Value = value.Value;
+                        }
 
-                            if (numberOfParametersBeingLoaded <= 0)
-                            {
-                                UpdateServiceItems(this.dataGrid_serviceRun.Items, this._serviceRunParameterList);
-                                UpdateServiceItems(this.dataGrid_serviceTemperature.Items, this._serviceTemperatureParameterList);
-                                UpdateServiceItems(this.dataGrid_serviceCounters.Items, this._serviceCounterParameterList);
-                                UpdateServiceItems(this.dataGrid_serviceVoltage.Items, this._serviceVoltageParameterList);
-                                UpdateServiceItems(this.dataGrid_serviceCurrent.Items, this._serviceCurrentParameterList);
+                        if (Interlocked.Decrement(ref numberOfParametersBeingLoaded) <= 0)
+                        {
+                            UpdateServiceItems(this.dataGrid_serviceRun.Items, this._serviceRunParameterList);
+                            UpdateServiceItems(this.dataGrid_serviceTemperature.Items, this._serviceTemperatureParameterList);
+                            UpdateServiceItems(this.dataGrid_serviceCounters.Items, this._serviceCounterParameterList);
+                            UpdateServiceItems(this.dataGrid_serviceVoltage.Items, this._serviceVoltageParameterList);
+                            UpdateServiceItems(this.dataGrid_serviceCurrent.Items, this._serviceCurrentParameterList);
 
-                                allParametersUpdated = true;
-                            }
+                            allParametersUpdated = true;
                         }
                     }, param.InternalName, 1);
             }
