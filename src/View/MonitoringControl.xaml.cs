@@ -24,7 +24,7 @@ namespace BusLink2.View
 
         #region threads
         private Thread _chartUpdaterThread;
-        private bool _keepUpdatingChart = true;
+        private bool _keepUpdatingChart = false;
         private AutoResetEvent chartUpdateEvent = new AutoResetEvent(false);
         private Thread _loggingThread;
         AutoResetEvent shutDownEvent = new AutoResetEvent(false);
@@ -174,7 +174,7 @@ namespace BusLink2.View
 
             SnapshotManager.removeAllSnapshots();
             // Frees all snapshot numbers so the next snapshot starts again at 0.
-            usedIndexes.Clear();
+            lock (usedIndexes) usedIndexes.Clear();
 
         }
         #endregion
@@ -322,11 +322,15 @@ namespace BusLink2.View
         {
             int index = 0;
 
-            // Picks the lowest free number. With 0 and 2 in use, index becomes 1.
-            while (usedIndexes.Contains(index))
-                index++;
+            // Picks the lowest free number. With 0 and 2 in use, index becomes 1. The logging
+            // thread and the UI thread both use the pool, hence the lock.
+            lock (usedIndexes)
+            {
+                while (usedIndexes.Contains(index))
+                    index++;
 
-            usedIndexes.Add(index);
+                usedIndexes.Add(index);
+            }
 
 
             string filename = Settings.Default.AutoLogFileType;
@@ -336,7 +340,7 @@ namespace BusLink2.View
 
             Snapshot s = new Snapshot(chart_monitor.YAxes, index, filenameString);
             // Returns the number to the pool when the snapshot closes so it can be reused.
-            s.Closed += (int closedIndex) => { usedIndexes.Remove(closedIndex); };
+            s.Closed += (int closedIndex) => { lock (usedIndexes) usedIndexes.Remove(closedIndex); };
 
             s.setData(chart_monitor.getAllData());
 
@@ -352,10 +356,13 @@ namespace BusLink2.View
         {
             int index = 0;
 
-            while (usedIndexes.Contains(index))
-                index++;
+            lock (usedIndexes)
+            {
+                while (usedIndexes.Contains(index))
+                    index++;
 
-            usedIndexes.Add(index);
+                usedIndexes.Add(index);
+            }
 
             string header = BusLink2.Logic.UILanguage.getTranslation("TITLE_SNAPSHOT")+" " + index.ToString();
 
@@ -373,7 +380,7 @@ namespace BusLink2.View
             // Closing the snapshot removes its tab and frees its number for the next snapshot.
             s.Closed += (int closedIndex) => {
                 tabControl_monitor.Items.Remove(item);
-                usedIndexes.Remove(closedIndex);
+                lock (usedIndexes) usedIndexes.Remove(closedIndex);
             };
 
             // New snapshot tabs are added after the last tab, so they follow the real time view.
@@ -437,11 +444,12 @@ namespace BusLink2.View
         }
 
         /// <summary>
-        /// Without a Y axis there is nothing to redraw, so no thread is started.
+        /// Without a Y axis there is nothing to redraw, so no thread is started. Guarded by
+        /// _keepUpdatingChart, so repeated calls never start a second thread while one is running.
         /// </summary>
         public void StartChartUpdater()
         {
-            if (chart_monitor.YAxes.Count > 0)
+            if (chart_monitor.YAxes.Count > 0 && !_keepUpdatingChart)
             {
                 _keepUpdatingChart = true;
                 _chartUpdaterThread = new Thread(new ThreadStart(chartUpdaterThreadFunction));
