@@ -94,7 +94,8 @@ namespace BusLink2.View
 
 
 		/// <summary>
-		/// Returns without change when Initialize has not run. Only visibility is reset here.
+		/// Returns without change when Initialize has not run. Detaches the handlers that
+		/// Initialize attached and resets visibility.
 		/// </summary>
 		public void Disconnect()
 		{
@@ -102,6 +103,14 @@ namespace BusLink2.View
 			{
 				return;
 			}
+
+			_currentActuator.ActuatorStatusUpdated -= OnActuatorStatusUpdated;
+			_currentActuator.CurrentUpdated -= OnCurrentUpdated;
+			_currentActuator.TemperatureUpdated -= OnTemperatureUpdated;
+			_currentActuator.StrokeLengthUpdated -= OnStrokeLengthUpdated;
+			_currentActuator.ActualSpeedUpdated -= onActualSpeedUpdated;
+			(_currentActuator as IcLeftCommon).VoltageUpdated -= OnVoltageUpdated;
+			if(_currentActuator is LeftActuator) (_currentActuator as LeftActuator).LoadUpdated -= OnActualLoadUpdated;
 
 			label_strokeLength.Visibility = Visibility.Hidden;
 			label_statusPosition.Visibility = Visibility.Hidden;
@@ -398,8 +407,8 @@ namespace BusLink2.View
 			double position = _currentActuator.ConvertLength(_currentActuator.getPosition(), false);
 
 			// Clamp the step so the target never passes the stroke end. With stroke 100, position
-			// 95 and step 10 the step becomes 5.
-			if(position + stepSize > stroke)
+			// 95 and step 10 the step becomes 5. An unknown stroke (0) gives no end to clamp to.
+			if(stroke > 0 && position + stepSize > stroke)
 			{
 				stepSize = stroke - position;
 				upDown_stepSize.Value = stepSize;
