@@ -20,14 +20,13 @@ namespace BusLink2.View
         }
 
         /// <summary>
-        /// Each call advances the bar by one step. The text divides by a fixed 36 rather than
-        /// Maximum, so the percentage matches the bar only when Maximum is 36. For example, 18
-        /// steps show 50 %.
+        /// Each call advances the bar by one step. The text divides by Maximum, 36 unless set, so
+        /// the percentage matches the bar. For example, 18 of 36 steps show 50 %.
         /// </summary>
         public void OnProgress()
         {
             progressBar_loadProgress.Value += 1;
-            textBlock_loadProgress.Text = $"{(progressBar_loadProgress.Value * 100) / 36:0} %";
+            textBlock_loadProgress.Text = $"{(progressBar_loadProgress.Value * 100) / progressBar_loadProgress.Maximum:0} %";
         }
 
         public void Reset()
