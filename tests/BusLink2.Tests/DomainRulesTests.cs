@@ -62,6 +62,23 @@ namespace BusLink2.Tests
         }
 
         [Fact]
+        public void RangeCheckerLowersTheNeighboursWhenAValueIsLowered()
+        {
+            var parameters = new System.Collections.Generic.List<Parameter>();
+            foreach (int start in new[] { 80, 40, 0 })
+            {
+                parameters.Add(new Parameter("P", new ConfigurationValue(new InternalParameter("P", null)) { UnappliedValue = start }));
+            }
+            new RangeChecker(parameters).Activate();
+            parameters.ForEach(parameter => parameter.Track(new ChangeLog()));
+
+            parameters[2].UnappliedValue = 10;
+            parameters[0].UnappliedValue = 20;
+
+            Assert.Equal(new[] { 20, 20, 10 }, parameters.ConvertAll(parameter => parameter.UnappliedValue));
+        }
+
+        [Fact]
         public void HexadecimalFormatterReadsBackWhatItWrites()
         {
             var formatter = new HexadecimalFormatter();

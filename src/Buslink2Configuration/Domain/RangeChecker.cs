@@ -12,10 +12,9 @@ namespace BusLink2.Buslink2Configuration.Domain
     {
         private readonly List<Parameter> parameters;
         /// <summary>
-        /// The last pending value seen from any parameter in the list, not a value kept per
-        /// parameter.
+        /// The last pending value seen from each parameter in the list.
         /// </summary>
-        private int oldValue;
+        private readonly Dictionary<Parameter, int> oldValues = new Dictionary<Parameter, int>();
         private bool activated = false;
 
         public RangeChecker(List<Parameter> parameters)
@@ -30,6 +29,10 @@ namespace BusLink2.Buslink2Configuration.Domain
         public void Activate()
         {
             activated = true;
+            foreach (Parameter parameter in parameters)
+            {
+                oldValues[parameter] = parameter.UnappliedValue;
+            }
         }
 
         public void Deactivate()
@@ -48,6 +51,7 @@ namespace BusLink2.Buslink2Configuration.Domain
                     // Despite its name, this holds the sender's new pending value and not a
                     // difference.
                     int valueDifference = (sender as Parameter).UnappliedValue;
+                    int oldValue = oldValues[parameter];
                     if (valueDifference > oldValue)
                     {
                         // After an increase, each larger value is copied to the one before it.
@@ -61,7 +65,7 @@ namespace BusLink2.Buslink2Configuration.Domain
                         // [5,1,4] becomes [5,1,1].
                         parameterDecremented();
                     }
-                    oldValue = valueDifference;
+                    oldValues[parameter] = valueDifference;
                 }
             }
 
@@ -73,8 +77,7 @@ namespace BusLink2.Buslink2Configuration.Domain
             {
                 if (parameters[i].UnappliedValue > parameters[i - 1].UnappliedValue)
                 {
-                    // This assignment raises this handler again while the checker is active, and
-                    // oldValue may still hold the previous value.
+                    // This assignment raises this handler again while the checker is active.
                     parameters[i - 1].UnappliedValue = parameters[i].UnappliedValue;
                 }
             }
