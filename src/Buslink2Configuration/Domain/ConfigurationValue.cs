@@ -42,11 +42,12 @@ namespace BusLink2.Buslink2Configuration.Domain {
 		public void Apply(ApplyDoneHandler handler) {
 			// Only changed values are written; unchanged ones report success without a bus call.
 			if (UnappliedValue != Value) {
-				internalParameter.Write(UnappliedValue, delegate (Boolean ok) {
+				int writtenValue = UnappliedValue;
+				internalParameter.Write(writtenValue, delegate (Boolean ok) {
 					if (ok) {
-						// Value changes only after a successful write, so a failed write leaves
-						// the edit still pending.
-						Value = UnappliedValue;
+						// Value changes only after a successful write, and to the value written, so
+						// a failed write or an edit made during the write stays pending.
+						Value = writtenValue;
 					}
 					handler.Invoke(ok);
 				});
