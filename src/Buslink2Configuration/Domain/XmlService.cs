@@ -46,7 +46,7 @@ namespace BusLink2.Buslink2Configuration.Domain
         {
             var serializer = new XmlSerializer(typeof(Root));
 
-            var sw = new StreamWriter(fileName);
+            using var sw = new StreamWriter(fileName);
             var xmlWriter = XmlWriter.Create(sw, new XmlWriterSettings { Indent = true });
             xmlWriter.WriteStartDocument();
             xmlWriter.WriteComment(DISCLAIMER);
@@ -59,7 +59,7 @@ namespace BusLink2.Buslink2Configuration.Domain
 
         public Root readXmlConfiguration(string fileName)
         {
-            var sr = new StreamReader(fileName);
+            using var sr = new StreamReader(fileName);
             var serializer = new XmlSerializer(typeof(Root));
             var xmlReader = XmlReader.Create(sr, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null });
             var data = (Root)serializer.Deserialize(xmlReader);
