@@ -101,8 +101,8 @@ namespace BusLink2.Buslink2Configuration.Domain
         public ConfigurationService(Actuator actuator, Summary summary)
         {
             DebugPrinter.PrintEventMessage(String.Format("{0} - Initialize", GetHashCode()), ConsoleColor.DarkCyan);
-            // This handler is removed only in deinitialize, which runs only after a load or apply
-            // finishes while the state is Cancelled.
+            // This handler is removed only in deinitialize, which runs after a load or apply
+            // finishes while the state is Cancelled, or on a cancel while idle.
             RequestManager.ConnectionFailingHandler += connectionFailingHandler;
             this.actuator = actuator;
             Items = new ObservableCollection<ConfigurationTabItem>();
@@ -131,13 +131,17 @@ namespace BusLink2.Buslink2Configuration.Domain
         }
 
         /// <summary>
-        /// This only marks the session as cancelled. Cleanup happens when the load or apply still
-        /// in progress reports back.
+        /// While idle this cleans up at once; otherwise it only marks the session as cancelled, and
+        /// cleanup happens when the load or apply still in progress reports back.
         /// </summary>
         public void Disconnect()
         {
             DebugPrinter.PrintEventMessage(String.Format("{0} - Disconnect", GetHashCode()), ConsoleColor.DarkCyan);
-            if (InitializationState != InitializationState.Cancelled)
+            if (InitializationState == InitializationState.Idle)
+            {
+                deinitialize();
+            }
+            else if (InitializationState != InitializationState.Cancelled)
             {
                 InitializationState = InitializationState.Cancelled;
             }
@@ -240,7 +244,11 @@ namespace BusLink2.Buslink2Configuration.Domain
         private void connectionFailingHandler()
         {
             DebugPrinter.PrintEventMessage(String.Format("{0} - Connection Is Failing", GetHashCode()), ConsoleColor.DarkCyan);
-            if (InitializationState != InitializationState.Cancelled)
+            if (InitializationState == InitializationState.Idle)
+            {
+                deinitialize();
+            }
+            else if (InitializationState != InitializationState.Cancelled)
             {
                 InitializationState = InitializationState.Cancelled;
             }
