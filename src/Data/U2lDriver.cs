@@ -435,6 +435,8 @@ namespace BusLink2.Data
             {
                 dllFileFolder = Path.Combine(Directory.GetCurrentDirectory(), REAL_MODE_PATH);
             }
+            // The library sits in a subfolder for the process bitness, 64 or 86.
+            dllFileFolder = Path.Combine(dllFileFolder, Environment.Is64BitProcess ? "64" : "86");
             // Loading the library from the chosen folder first means the later DllImport calls,
             // which only name the file, bind to this already loaded module instead of searching
             // the default paths.
