@@ -70,8 +70,7 @@ namespace BusLink2.Logic.Requests
                 // The shift is arithmetic on int, so a 32-bit value with its top bit set fills
                 // with ones.
                 value >>= (int)ipr.LowBit;
-                // Widths other than 1, 2, 8 and 16 are left unmasked. A 32-bit value keeps all its
-                // bits, and 4-bit fields are not masked here.
+                // A 32-bit value keeps all its bits; the narrower widths are masked.
                 switch (ipr.NumBits)
                 {
                     case 1:
@@ -79,6 +78,9 @@ namespace BusLink2.Logic.Requests
                         break;
                     case 2:
                         value &= 3;
+                        break;
+                    case 4:
+                        value &= 15;
                         break;
                     case 8:
                         value &= (int)byte.MaxValue;
@@ -91,16 +93,20 @@ namespace BusLink2.Logic.Requests
                 {
                     switch (ipr.NumBits)
                     {
-                        // For a signed 2-bit field the raw values 2 and 3 decode to -1 and -2,
+                        // For a signed 2-bit field the raw values 2 and 3 decode to -2 and -1,
                         // while 0 and 1 stay as they are.
                         case 2:
                             if (value == 2)
-                                value = -1;
+                                value = -2;
                             if (value == 3)
                             {
-                                value = -2;
+                                value = -1;
                                 break;
                             }
+                            break;
+                        case 4:
+                            // Sign-extends bit 3, e.g. 0xF gives -1 and 0x8 gives -8.
+                            value = (value << 28) >> 28;
                             break;
                         case 8:
                             // The sbyte and short casts sign-extend. For example 0xFF becomes -1
