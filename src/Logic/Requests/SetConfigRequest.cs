@@ -37,9 +37,9 @@ namespace BusLink2.Logic.Requests
             this.m_numBits = numBits;
             this.m_lowBit = lowBit;
 
-            // For numBits 32, 1U << 32 in C# shifts by 0 because only the low 5 bits of the count
-            // are used. The mask therefore becomes 0, and the read-modify-write merge is skipped.
-            this.m_mask = ((1U << (int)this.m_numBits) - 1U) << (int)this.m_lowBit;
+            // The shift is done in 64 bits, because 1U << 32 would shift by 0 and give mask 0. For
+            // numBits 32 the mask is therefore all ones, and no bits of the read-back word are merged.
+            this.m_mask = (uint)(((1UL << (int)this.m_numBits) - 1UL) << (int)this.m_lowBit);
         }
 
         public SetConfigRequest(System.Action<Response> callback, int value, ushort address, byte numBits = 16, byte lowBit = 0)
@@ -53,7 +53,7 @@ namespace BusLink2.Logic.Requests
             this.m_numBits = numBits;
             this.m_lowBit = lowBit;
 
-            this.m_mask = ((1U << (int)this.m_numBits) - 1U) << (int)this.m_lowBit;
+            this.m_mask = (uint)(((1UL << (int)this.m_numBits) - 1UL) << (int)this.m_lowBit);
         }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace BusLink2.Logic.Requests
                 }
                 value <<= (int)this.m_lowBit;
                 // Keeps the bits of the current word outside the field. For 16-bit and wider
-                // fields dataArray is still 0 on the first attempt, so no bits are merged.
+                // fields the mask covers the whole word, so no bits are merged.
                 value |= ~this.m_mask & dataArray[0];
                 // Only the low 16 bits go to the base address. The upper half of a 32-bit value
                 // follows at the next address, and only after the low half has been verified.
