@@ -235,7 +235,7 @@ namespace BusLink2.Logic.Requests
                     // RequestAll<StorageGetName> => Dispatches error popup since buslinx is not ready
                     // User clicks "retry" in the modal that appears as a result
                     // But the RequestAll is still waiting for the result of the previous dispatch, we must cancel it or it lags until the next buslinx update 
-                    setResponse(null, isOk: false, returnValue: 0);
+                    setCancelResponse();
                     return false;
                 }
             }
