@@ -180,7 +180,8 @@ namespace BusLink2.Logic.Requests
                     }
                 }
             }
-            this.setResponse(dataArray[0], isSuccess, linConfigResult);
+            // A read-back that never matched fails with CFG_NOT_SET, since its driver result is 0.
+            this.setResponse(dataArray[0], isSuccess, isSuccess || linConfigResult != 0 ? linConfigResult : (int)Response.ErrorCode.CFG_NOT_SET);
         }
     }
 }

@@ -33,7 +33,7 @@ namespace BusLink2.Logic.Requests
                 linConfigResult = DummyDevice.lin_GetLinConfig(this._address, dataArray);
                 if (linConfigResult != 0 || dataArray[0] != (this._value & (uint)ushort.MaxValue))
                 {
-                    this.setResponse((object)null, false, linConfigResult);
+                    this.setResponse((object)null, false, linConfigResult != 0 ? linConfigResult : (int)Response.ErrorCode.CFG_NOT_SET);
                 }
                 else
                 {
