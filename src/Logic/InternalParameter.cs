@@ -123,8 +123,7 @@ namespace BusLink2.Logic
 
                     int result = (int)(uint)r.getObject();
                     // Sign handling depends on the width. 1-bit fields cannot be signed, as the
-                    // constructor ensures, and a signed 4-bit field reaches the default case and
-                    // throws.
+                    // constructor ensures.
                     if (m_signed)
                     {
                         switch (m_numBits)
@@ -142,6 +141,13 @@ namespace BusLink2.Logic
                                 if (result == 3)
                                 {
                                     result = -2;
+                                }
+                                break;
+                            case 4:
+                                // Sign-extends the low nibble, e.g. 0xF gives -1 and 0x7 stays 7
+                                if (result > 7)
+                                {
+                                    result -= 16;
                                 }
                                 break;
                             case 8:

@@ -131,7 +131,7 @@ namespace BusLink2.Logic
 
                     if (m_signed == true)
                     {
-                        // Signed handling covers widths 2, 8, 16 and 32. Any other signed width
+                        // Signed handling covers widths 2, 4, 8, 16 and 32. Any other signed width
                         // throws here, inside the callback.
                         switch (m_numBits)
                         {
@@ -142,6 +142,11 @@ namespace BusLink2.Logic
                                 // through.
                                 if (result == 2) result = -1;
                                 if (result == 3) result = -2;
+                                break;
+                            case 4:
+                                // This sign-extends the low nibble, e.g. 0xF gives -1 and 0x7
+                                // stays 7.
+                                if (result > 7) result -= 16;
                                 break;
                             case 8:
                                 // This sign-extends the low byte, e.g. 0xFF gives -1 and 0x7F

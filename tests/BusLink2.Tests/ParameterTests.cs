@@ -1,0 +1,33 @@
+using BusLink2.Logic;
+using BusLink2.Logic.Requests;
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Xunit;
+
+namespace BusLink2.Tests
+{
+    [Collection("RequestManager")]
+    public class ParameterTests
+    {
+        /// <summary>Hands a response to the request's callback, as the worker does through the UI thread.</summary>
+        private static void respond(Request request, object value)
+        {
+            var callback = (Action<Response>)typeof(Request).GetField("m_callback", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(request);
+            callback(new Response(value, true, 0, request));
+        }
+
+        [Fact]
+        public void SignedFourBitFieldsAreSignExtended()
+        {
+            var values = new List<int?>();
+            foreach (uint raw in new uint[] { 0xF, 0x8, 0x7 })
+            {
+                respond(new InternalParameter(1, 4, true, 4, "NIBBLE", "").createGetRequest(values.Add, null, false), raw);
+                respond(new InternalParameter_OLD(1, 4, true, 4, "NIBBLE", "").createGetRequest(values.Add, null, false), raw);
+            }
+            Assert.Equal(new int?[] { -1, -1, -8, -8, 7, 7 }, values);
+        }
+    }
+}
