@@ -250,7 +250,7 @@ namespace BusLink2.Logic
 
             // Results are rounded to one decimal, for example value 1000 with factor 409500 gives
             // 1.0.
-            return Math.Round(value * scaleFactor / 409500.0, 1);
+            return Math.Round((double)value * scaleFactor / 409500.0, 1);
         }
 
         public override void ActivateCfg(Action<bool?> callback)

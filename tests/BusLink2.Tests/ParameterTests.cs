@@ -29,5 +29,12 @@ namespace BusLink2.Tests
             }
             Assert.Equal(new int?[] { -1, -1, -8, -8, 7, 7 }, values);
         }
+
+        [Fact]
+        public void LargeScaleFactorsDoNotOverflow()
+        {
+            var actuator = (CanActuator)RuntimeHelpers.GetUninitializedObject(typeof(CanActuator));
+            Assert.Equal(6000.0, actuator.ConvertUsingScaleFactor(4095, 600000, "POSITION_SCALE_FACTOR"));
+        }
     }
 }
