@@ -73,11 +73,11 @@ namespace BusLink2.Logic
 
 			if (errorCode == Response.ErrorCode.NO_ERROR)
 			{
-				// Success returns the state to OK only from activating or unstable; other states
-				// are left as they are.
+				// Any success ends a run of timeouts. It returns the state to OK only from
+				// activating or unstable; other states are left as they are.
+				_numConsecutiveTimeouts = 0;
 				if (connectionState == ConnectionState.ACTIVATING_CFG || connectionState == ConnectionState.UNSTABLE)
 				{
-					_numConsecutiveTimeouts = 0;
 					connectionState = ConnectionState.OK;
 
 					ConnectionStateUpdated?.Invoke(connectionState);

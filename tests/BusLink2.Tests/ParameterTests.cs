@@ -31,6 +31,27 @@ namespace BusLink2.Tests
         }
 
         [Fact]
+        public void ASuccessfulResponseEndsARunOfTimeouts()
+        {
+            var states = new List<ConnectionState>();
+            Action<ConnectionState> record = states.Add;
+            Request request = new BlockingRequest(response => { }, 1);
+            RequestManager.ConnectionEstablished();
+            RequestManager.ConnectionStateUpdated += record;
+            try
+            {
+                foreach (int returnValue in new[] { -2, -2, 0, -2, -2, 0 })
+                    RequestManager.VerifyResponse(new Response(0u, returnValue == 0, returnValue, request));
+                Assert.Empty(states);
+            }
+            finally
+            {
+                RequestManager.ConnectionStateUpdated -= record;
+                RequestManager.ResetTimeouts();
+            }
+        }
+
+        [Fact]
         public void LargeScaleFactorsDoNotOverflow()
         {
             var actuator = (CanActuator)RuntimeHelpers.GetUninitializedObject(typeof(CanActuator));
