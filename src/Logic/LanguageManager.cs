@@ -235,7 +235,8 @@ namespace BusLink2.Logic
                 throw new InvalidOperationException("Not connected to DB");
 
             // The language name goes in as a quoted identifier, and the tag as a bound parameter.
-            string dbCommand = "SELECT \"" + g_language.Replace("\"", "\"\"") + "\" FROM " + g_translationTableName + " WHERE tag=@tag;";
+            // A language tag is matched with LIKE, so the % wildcard appended below takes effect.
+            string dbCommand = "SELECT \"" + g_language.Replace("\"", "\"\"") + "\" FROM " + g_translationTableName + " WHERE tag" + (tag.StartsWith("LANGUAGE_") ? " LIKE " : "=") + "@tag;";
             string tagValue = tag;
             if (tag.StartsWith("LANGUAGE_"))
             {
@@ -243,12 +244,12 @@ namespace BusLink2.Logic
                 tagValue = tagValue + "%";
             }
 
-            SQLiteCommand command = new SQLiteCommand(dbCommand, g_dbConnection);
+            using SQLiteCommand command = new SQLiteCommand(dbCommand, g_dbConnection);
             command.Parameters.AddWithValue("@tag", tagValue);
 
             try
             {
-                DbDataReader reader = (DbDataReader)command.ExecuteReader();
+                using DbDataReader reader = (DbDataReader)command.ExecuteReader();
 
                 // A missing row and a NULL cell both raise ArgumentException, while a database
                 // error becomes InvalidOperationException.
