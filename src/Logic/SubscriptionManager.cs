@@ -26,30 +26,43 @@ namespace BusLink2.Logic
 
         public void Subscribe(EventType eventType, Action<object> onEvent)
         {
-            if (!callbacks.ContainsKey(eventType))
+            lock (callbacks)
             {
-                callbacks[eventType] = new List<Action<object>>();
+                if (!callbacks.ContainsKey(eventType))
+                {
+                    callbacks[eventType] = new List<Action<object>>();
+                }
+                callbacks[eventType].Add(onEvent);
             }
-            callbacks[eventType].Add(onEvent);
         }
 
         public void Unsubscribe(EventType eventType, Action<object> onEvent)
         {
-            if (callbacks.ContainsKey(eventType))
+            lock (callbacks)
             {
-                callbacks[eventType].Remove(onEvent);
+                if (callbacks.ContainsKey(eventType))
+                {
+                    callbacks[eventType].Remove(onEvent);
+                }
             }
         }
 
         public void Publish(EventType eventType, object obj)
         {
-            if (callbacks.ContainsKey(eventType))
+            // The subscribers are copied under the lock and called outside it, so a callback may
+            // subscribe or unsubscribe, and the UI thread is never waited on while the lock is held.
+            Action<object>[] subscribers = new Action<object>[0];
+            lock (callbacks)
             {
-                foreach (var callback in callbacks[eventType])
+                if (callbacks.ContainsKey(eventType))
                 {
-                    //used for calling functions in main UI thread.
-                    System.Windows.Application.Current.Dispatcher.Invoke(callback, obj);
+                    subscribers = callbacks[eventType].ToArray();
                 }
+            }
+            foreach (var callback in subscribers)
+            {
+                //used for calling functions in main UI thread.
+                System.Windows.Application.Current.Dispatcher.Invoke(callback, obj);
             }
         }
     }
