@@ -420,8 +420,8 @@ namespace BusLink2.Logic
         private void determineSupportedValueSelects()
         {
             supportedValueSelects.Clear();
-            // Value selects are offered only for memory layout 6, and each hardware type gets a
-            // fixed subset there. Disabled maps only to Disabled.
+            // Memory layout 6 offers each hardware type a fixed subset, and other layouts offer
+            // every value select of the type. Disabled maps only to Disabled.
             if (actuator.MemoryLayoutVersion == 6)
             {
                 if (HardwareType == HARDWARE_TYPE_IN_DIFF_CURRENT ||
@@ -444,6 +444,10 @@ namespace BusLink2.Logic
                 {
                     supportedValueSelects.Add(DISABLED);
                 }
+            }
+            else
+            {
+                supportAll();
             }
         }
 
