@@ -38,6 +38,9 @@ namespace BusLink2.Logic {
             List<UserPort> userPorts = new List<UserPort>();
 
             int parameterCount = 0;
+            // A failed read reports null once, however many ports fail.
+            bool failureReported = false;
+            Action reportFailure = () => { if (!failureReported) { failureReported = true; callback(null); } };
             // Ports 8 down to 0 map to parameter names USER_PORT_9 down to USER_PORT_1, because
             // names are 1-based and UserPort indexes are 0-based.
             for (int i = 8; i >= 0; i--) {
@@ -78,15 +81,15 @@ namespace BusLink2.Logic {
                                         }, $"USER_PORT_{index + 1}_VALUE_MODIFIER");
                                     }
                                     else
-                                        callback(null);
+                                        reportFailure();
                                 }, $"USER_PORT_{index + 1}_VALUE_SELECTION");
                             }
                             else
-                                callback(null);
+                                reportFailure();
                         }, $"USER_PORT_{index + 1}_HW_TYPE_SELECTION");
                     }
                     else
-                        callback(null);
+                        reportFailure();
                 }, $"USER_PORT_{index + 1}_CAPABILITY");
             }
         }
