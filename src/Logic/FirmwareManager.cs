@@ -55,11 +55,12 @@ namespace BusLink2.Logic
                 if (funcRes == 0)
                 {
                     funcRes = st_RunMode();
-                    if (DoProgram)
+                    // A failed switch to run mode gets only the failure dialog below.
+                    if (funcRes >= 0 && DoProgram)
                     {
                         DialogManager.ShowFirmwareOkDialog("MSG_FIRMWARE_DOWNLOAD_OK");
                     }
-                    else
+                    else if (funcRes >= 0)
                     {
                         DialogManager.ShowFirmwareOkDialog("MSG_FIRMWARE_VERIFY_OK");
                     }
