@@ -48,7 +48,7 @@ namespace BusLink2.Logic
         /// <param name="val">The value to write to the ini file</param>
         /// <param name="filePath">Path to the ini file</param>
         /// <returns>Returns non-zero if successful, allows return value to be ignored</returns>
-        [DllImport("kernel32", EntryPoint = "WritePrivateProfileString")]
+        [DllImport("kernel32", EntryPoint = "WritePrivateProfileString", SetLastError = true)]
         private extern static int WritePrivateProfileString(string section, string key, string val, string filePath);
 
         /// <summary>
@@ -198,7 +198,7 @@ namespace BusLink2.Logic
             // message.
             if (WritePrivateProfileString(section, key, val, m_path) == 0)
             {
-                string message = new Win32Exception(GetLastError()).Message;
+                string message = new Win32Exception(Marshal.GetLastWin32Error()).Message;
                 throw new InvalidOperationException(string.Format("Unable to write value to INI file. {0}", message));
             }
         }
@@ -221,12 +221,13 @@ namespace BusLink2.Logic
             if (key == null)
                 throw new ArgumentNullException("key");
 
-            // Values longer than the 255-character capacity are cut off by the API.
+            // Values longer than the 255-character capacity are cut off by the API, which then
+            // returns the capacity less one, and that is reported as an overflow.
             StringBuilder builder = new StringBuilder((int)g_builderSize);
 
             // The default of "" makes a missing key and an empty value indistinguishable.
             int result = GetPrivateProfileString(section, key, "", builder, builder.Capacity, m_path);
-            if (result == builder.Length - 1 || result == builder.Length - 2)
+            if (result == builder.Capacity - 1 || result == builder.Capacity - 2)
                 throw new InternalBufferOverflowException("Buffer is too small for value");
 
             string value = builder.ToString();
