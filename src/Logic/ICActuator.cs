@@ -114,7 +114,7 @@ namespace BusLink2.Logic
             // Temperature and current scale factors go through their own converters, which use the
             // stored factors and not the passed one. Any other factor uses the generic /102300
             // formula, rounded to 0.1.
-            return Math.Round(value * scaleFactor / 102300.0, 1);
+            return Math.Round((double)value * scaleFactor / 102300.0, 1);
         }
 
         public override void ActivateCfg(Action<bool?> callback)

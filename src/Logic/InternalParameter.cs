@@ -131,16 +131,16 @@ namespace BusLink2.Logic
                             case 32:
                                 // Was read back as signed already
                                 break;
-                            // Two-bit signed fields map raw 2 to -1 and raw 3 to -2. Raw 0 and 1
-                            // stay as they are.
+                            // Two-bit signed fields map raw 2 to -2 and raw 3 to -1, as a write
+                            // masks them. Raw 0 and 1 stay as they are.
                             case 2:
                                 if (result == 2)
                                 {
-                                    result = -1;
-                                }
-                                if (result == 3)
-                                {
                                     result = -2;
+                                }
+                                else if (result == 3)
+                                {
+                                    result = -1;
                                 }
                                 break;
                             case 4:

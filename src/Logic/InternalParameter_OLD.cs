@@ -138,10 +138,10 @@ namespace BusLink2.Logic
                             case 32:
                                 break;
                             case 2:
-                                // For two-bit values, 2 maps to -1 and 3 to -2, while 0 and 1 pass
+                                // For two-bit values, 2 maps to -2 and 3 to -1, while 0 and 1 pass
                                 // through.
-                                if (result == 2) result = -1;
-                                if (result == 3) result = -2;
+                                if (result == 2) result = -2;
+                                else if (result == 3) result = -1;
                                 break;
                             case 4:
                                 // This sign-extends the low nibble, e.g. 0xF gives -1 and 0x7

@@ -19,15 +19,15 @@ namespace BusLink2.Tests
         }
 
         [Fact]
-        public void SignedFourBitFieldsAreSignExtended()
+        public void SignedTwoAndFourBitFieldsAreSignExtended()
         {
             var values = new List<int?>();
-            foreach (uint raw in new uint[] { 0xF, 0x8, 0x7 })
+            foreach ((byte bits, uint raw) in new (byte, uint)[] { (4, 0xF), (4, 0x8), (4, 0x7), (2, 2), (2, 3) })
             {
-                respond(new InternalParameter(1, 4, true, 4, "NIBBLE", "").createGetRequest(values.Add, null, false), raw);
-                respond(new InternalParameter_OLD(1, 4, true, 4, "NIBBLE", "").createGetRequest(values.Add, null, false), raw);
+                respond(new InternalParameter(1, bits, true, 4, "NIBBLE", "").createGetRequest(values.Add, null, false), raw);
+                respond(new InternalParameter_OLD(1, bits, true, 4, "NIBBLE", "").createGetRequest(values.Add, null, false), raw);
             }
-            Assert.Equal(new int?[] { -1, -1, -8, -8, 7, 7 }, values);
+            Assert.Equal(new int?[] { -1, -1, -8, -8, 7, 7, -2, -2, -1, -1 }, values);
         }
 
         [Fact]
