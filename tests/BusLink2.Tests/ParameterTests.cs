@@ -56,6 +56,8 @@ namespace BusLink2.Tests
         {
             var actuator = (CanActuator)RuntimeHelpers.GetUninitializedObject(typeof(CanActuator));
             Assert.Equal(6000.0, actuator.ConvertUsingScaleFactor(4095, 600000, "POSITION_SCALE_FACTOR"));
+            var ic = (ICActuator)RuntimeHelpers.GetUninitializedObject(typeof(ICActuator));
+            Assert.Equal(24017.6, ic.ConvertUsingScaleFactor(4095, 600000, "POSITION_SCALE_FACTOR"));
         }
     }
 }
