@@ -138,6 +138,15 @@ namespace BusLink2.Logic
                 SequencerEvent sequencerEvent = SequencerEvent.NONE;
                 sequencerEvents.TryDequeue(out sequencerEvent);
 
+                // The running and paused states drop STEPS_CHANGED, so a run whose current step
+                // was removed ends here, back at the first step.
+                if (sequencerEvent == SequencerEvent.STEPS_CHANGED && stepIndex >= Steps.Count && sequencerState != SequencerState.NO_STEPS)
+                {
+                    stepIndex = 0;
+                    sequencerState = Steps.Count > 0 ? SequencerState.IDLE : SequencerState.NO_STEPS;
+                    SequencerStateChanged(sequencerState);
+                }
+
                 switch (sequencerState)
                 {
                     case SequencerState.NO_STEPS:
@@ -288,7 +297,7 @@ namespace BusLink2.Logic
         {
             // StreamWriter overwrites an existing file, and only the XmlElement properties of each
             // step are written.
-            XmlWriter xmlWriter = XmlWriter.Create(new StreamWriter(fileName), new XmlWriterSettings() { Indent = true });
+            using XmlWriter xmlWriter = XmlWriter.Create(new StreamWriter(fileName), new XmlWriterSettings() { Indent = true, CloseOutput = true });
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(ObservableCollection<Step>));
             xmlSerializer.Serialize(xmlWriter, Steps);
             xmlWriter.WriteEndDocument();
@@ -298,7 +307,7 @@ namespace BusLink2.Logic
 
         public void LoadSteps(string fileName)
         {
-            StreamReader streamReader = new StreamReader(fileName);
+            using StreamReader streamReader = new StreamReader(fileName);
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(ObservableCollection<Step>));
             // The file is read in full before Steps is cleared, so a file that fails to parse
             // throws with the current steps intact.

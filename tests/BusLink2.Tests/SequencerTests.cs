@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Threading;
 using BusLink2.Logic;
@@ -16,6 +17,8 @@ namespace BusLink2.Tests
             saved.AddStep(new Step(StepType.Pause, 2000, 100, 0.0));
             saved.AddStep(new Step(StepType.RunToPosition, 0, 50, 12.5));
             saved.SaveSteps(fileName);
+            // A file this process still holds open cannot be opened for exclusive use.
+            using (new FileStream(fileName, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
 
             var loaded = new Sequencer(null);
             loaded.AddStep(new Step(StepType.RunIn, 0, 100, 0.0));
@@ -53,6 +56,40 @@ namespace BusLink2.Tests
             {
                 sequencer.Deinit();
                 File.Delete(fileName);
+            }
+        }
+
+        [Fact]
+        public void AStepFileThatFailsToLoadIsClosed()
+        {
+            string fileName = Path.GetTempFileName();
+            File.WriteAllText(fileName, "no steps here");
+            Assert.Throws<InvalidOperationException>(() => new Sequencer(null).LoadSteps(fileName));
+            using (new FileStream(fileName, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+            File.Delete(fileName);
+        }
+
+        [Fact]
+        public void RemovingTheRunningStepEndsTheRun()
+        {
+            var sequencer = new Sequencer(null);
+            var state = SequencerState.NO_STEPS;
+            sequencer.SequencerStateChanged += newState => state = newState;
+            sequencer.SequencerInformationChanged += (cycles, text) => { };
+            var step = new Step(StepType.Pause, 60000, 100, 0.0);
+            sequencer.AddStep(step);
+            sequencer.Init();
+            try
+            {
+                Assert.True(SpinWait.SpinUntil(() => state == SequencerState.IDLE, 5000));
+                sequencer.Start();
+                Assert.True(SpinWait.SpinUntil(() => state == SequencerState.RUNNING, 5000));
+                sequencer.RemoveStep(step);
+                Assert.True(SpinWait.SpinUntil(() => state == SequencerState.NO_STEPS, 5000));
+            }
+            finally
+            {
+                sequencer.Deinit();
             }
         }
     }
