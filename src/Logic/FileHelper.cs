@@ -30,6 +30,9 @@ namespace BusLink2.Logic
       catch (UnauthorizedAccessException)
       {
       }
+      catch (IOException)
+      {
+      }
 
       return hasWriteAccess;
     }
