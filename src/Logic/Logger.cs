@@ -25,7 +25,7 @@ namespace BusLink2.Logic
             {
                 if (_instance == null)
                 {
-                    _instance = new Logger();
+                    Interlocked.CompareExchange(ref _instance, new Logger(), null);
                 }
                 return _instance;
             }
@@ -43,16 +43,20 @@ namespace BusLink2.Logic
         public void Write(string message)
         {
             mutex.WaitOne();
+            try
+            {
+                // Frame 1 is the caller of Write. File name and line come from debug symbols when
+                // present.
+                StackFrame stackFrame = new StackFrame(1, true);
+                string errorLocation = string.Format("{0}:{1}:{2}", Path.GetFileName(stackFrame.GetFileName()), stackFrame.GetMethod(), stackFrame.GetFileLineNumber());
 
-            // Frame 1 is the caller of Write. File name and line come from debug symbols when
-            // present.
-            StackFrame stackFrame = new StackFrame(1, true);
-            string errorLocation = string.Format("{0}:{1}:{2}", Path.GetFileName(stackFrame.GetFileName()), stackFrame.GetMethod(), stackFrame.GetFileLineNumber());
-
-            string data = string.Format("[{0}] - [{1}] - {2}", DateTime.Now, errorLocation, message);
-            File.AppendAllText(filePath, data + "\n");
-
-            mutex.ReleaseMutex();
+                string data = string.Format("[{0}] - [{1}] - {2}", DateTime.Now, errorLocation, message);
+                File.AppendAllText(filePath, data + "\n");
+            }
+            finally
+            {
+                mutex.ReleaseMutex();
+            }
         }
     }
 }
