@@ -56,8 +56,8 @@ namespace BusLink2.Logic
                     return;
                 }
 
-                // Any response that was not canceled reports true.
-                callback.Invoke(true);
+                // A response that was not canceled reports whether it succeeded.
+                callback.Invoke(!response.hasError());
             }, address);
 
             RequestQueue.enqueuePrioritized(request);
@@ -140,9 +140,8 @@ namespace BusLink2.Logic
             if (callback == null)
                 throw new ArgumentNullException(nameof(callback));
 
-            if (IsConnected()) Disconnect(b => { });
-
-            FindDevices();
+            if (IsConnected()) Disconnect(b => FindDevices());
+            else FindDevices();
         }
 
         public static bool IsConnected()
