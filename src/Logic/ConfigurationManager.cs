@@ -45,7 +45,7 @@ namespace BusLink2.Logic
         {
             System.Xml.Serialization.XmlSerializer xs = new System.Xml.Serialization.XmlSerializer(typeof(Configuration));
 
-            XmlWriter xw = XmlWriter.Create(new StreamWriter(fileName), new XmlWriterSettings() { Indent = true });
+            XmlWriter xw = XmlWriter.Create(new StreamWriter(fileName), new XmlWriterSettings() { Indent = true, CloseOutput = true });
 
             xw.WriteStartDocument();
             xw.WriteComment(DISCLAIMER);
@@ -72,7 +72,7 @@ namespace BusLink2.Logic
 
         private static Configuration readXmlConfiguration(string fileName)
         {
-            System.IO.StreamReader file = new System.IO.StreamReader(fileName);
+            using System.IO.StreamReader file = new System.IO.StreamReader(fileName);
             System.Xml.Serialization.XmlSerializer xs = new System.Xml.Serialization.XmlSerializer(typeof(Configuration));
             Configuration configuration = (Configuration)xs.Deserialize(file);
             file.Close();
@@ -91,10 +91,10 @@ namespace BusLink2.Logic
             List<ConfigurationParameter> parameters = new List<ConfigurationParameter>();
             foreach (string line in lines)
             {
-                parameters.Add(new ConfigurationParameter() { Name = line.Split('=')[0], Value = line.Split('=')[1] });
+                parameters.Add(new ConfigurationParameter() { Name = line.Split('=')[0], Value = line.Split('=', 2)[1] });
             }
 
-            string comment = inifile.getSection(sectionNames[3])[0].Split('=')[1];
+            string comment = inifile.getSection(sectionNames[3])[0].Split('=', 2)[1];
 
             return new Configuration() { Date = date, Parameters = parameters, Comment = comment, ActuatorType = actuatorType };
         }
