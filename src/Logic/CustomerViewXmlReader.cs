@@ -23,7 +23,7 @@ namespace BusLink2.Logic
         {
             cfgDic = new Dictionary<string, Dictionary<string, string>>();
             enumDic = new Dictionary<string, Dictionary<string, string>>();
-            XmlTextReader reader = new XmlTextReader(filepath);
+            using XmlTextReader reader = new XmlTextReader(filepath);
             // No resolver is set, so external references in the file are not fetched while
             // parsing.
             reader.XmlResolver = null;
