@@ -56,13 +56,16 @@ namespace BusLink2.Logic
                 {
                     funcRes = st_RunMode();
                     // A failed switch to run mode gets only the failure dialog below.
-                    if (funcRes >= 0 && DoProgram)
+                    if (funcRes >= 0)
                     {
-                        DialogManager.ShowFirmwareOkDialog("MSG_FIRMWARE_DOWNLOAD_OK");
-                    }
-                    else if (funcRes >= 0)
-                    {
-                        DialogManager.ShowFirmwareOkDialog("MSG_FIRMWARE_VERIFY_OK");
+                        if (DoProgram)
+                        {
+                            DialogManager.ShowFirmwareOkDialog("MSG_FIRMWARE_DOWNLOAD_OK");
+                        }
+                        else
+                        {
+                            DialogManager.ShowFirmwareOkDialog("MSG_FIRMWARE_VERIFY_OK");
+                        }
                     }
                 }
 

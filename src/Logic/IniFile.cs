@@ -34,13 +34,6 @@ namespace BusLink2.Logic
         #region P/Invoke
 
         /// <summary>
-        /// Returns the most recent error earned by the win32 DLL
-        /// </summary>
-        /// <returns>The last error</returns>
-        [DllImport("kernel32", EntryPoint = "GetLastError")]
-        private extern static int GetLastError();
-
-        /// <summary>
         /// Writes a value to an ini file. Win32 API.
         /// </summary>
         /// <param name="section">Section of the ini file to write a value to</param>

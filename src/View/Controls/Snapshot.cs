@@ -218,7 +218,7 @@ namespace BusLink2.View.Controls
                 textToWrite = generateUngroupedCsv();
 
             // Save the string to the file, after the byte order mark that marks it as UTF-16
-            fs.Write(Encoding.Unicode.GetPreamble(), 0, Encoding.Unicode.GetPreamble().Length);
+            fs.Write(Encoding.Unicode.GetPreamble());
             fs.Write(Encoding.Unicode.GetBytes(textToWrite), 0, Encoding.Unicode.GetByteCount(textToWrite));
         }
 
