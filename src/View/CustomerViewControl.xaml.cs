@@ -107,8 +107,8 @@ namespace BusLink2.View
 
                 for (int i = 0; i < custConstEntries.Count; i++)
                 {
-                    bool success1 = false;
-                    bool success2 = false;
+                    bool hasTextOrBytes = false;
+                    bool hasAddress = false;
                     CfgItem cfgItem = new CfgItem();
 
                     foreach (var kvp in custConstEntries[i].Value)
@@ -193,7 +193,7 @@ namespace BusLink2.View
                                     }, numberOfAddr);
                                     RequestQueue.enqueue(request);
 
-                                    success2 = true;
+                                    hasAddress = true;
                                 }
 
                             }
@@ -221,26 +221,26 @@ namespace BusLink2.View
                             if (kvp.Key == "text")
                             {
                                 cfgItem.Name = kvp.Value;
-                                success1 = true;
+                                hasTextOrBytes = true;
                             }
 
                             if (kvp.Key == "bytes")
                             {
                                 cfgItem.Bytes = Convert.ToInt32(kvp.Value);
-                                success1 = true;
+                                hasTextOrBytes = true;
                             }
 
                             // A row is added only after it has an address (cust_name), a text or
                             // bytes entry, a byte count above zero, and either a type or enum
                             // data. Resetting the flags stops the same item from being added twice
                             // by the word loop.
-                            if (success2 && success1 && cfgItem.Bytes > 0)
+                            if (hasAddress && hasTextOrBytes && cfgItem.Bytes > 0)
                             {
 
                                 if (cfgItem.Type != null || cfgItem.EnumDic != null)
                                 {
-                                    success1 = false;
-                                    success2 = false;
+                                    hasTextOrBytes = false;
+                                    hasAddress = false;
                                     listItems.Add(cfgItem);
                                     customerData.Add(cfgItem);
                                 }
@@ -309,16 +309,16 @@ namespace BusLink2.View
          }
         private void ComboBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
-            var cur = e.OriginalSource as ComboBox;
-            if (cur.Items.Count > 1)
+            var comboBox = e.OriginalSource as ComboBox;
+            if (comboBox.Items.Count > 1)
             {
                 DependencyObject obj = sender as DependencyObject;
                 if ((obj as ComboBox).SelectedValue == null)
                 {
                     return;
                 }
-                    string cur1 = (obj as ComboBox).SelectedValue.ToString();
-                    string cur2 = (obj as ComboBox).SelectedValue.ToString();
+                    string rawValue = (obj as ComboBox).SelectedValue.ToString();
+                    string shownValue = (obj as ComboBox).SelectedValue.ToString();
 
                     while (obj != null && !(obj is DataGridRow))
                     {
@@ -327,24 +327,24 @@ namespace BusLink2.View
                     var cfgItem = (obj as DataGridRow).Item as CfgItem;
 
                     // Translates the selected display text back to its raw key. If no display text
-                    // matches, cur1 keeps the text and setEnum rejects it.
+                    // matches, rawValue keeps the text and setEnum rejects it.
                     foreach (var item in cfgItem.EnumDic)
                     {
-                        if (item.Value == cur1)
+                        if (item.Value == rawValue)
                         {
-                            cur1 = item.Key;
+                            rawValue = item.Key;
                         }
                     }
                     // Selection changes also fire when the read callback sets SelectedIndex during
                     // loading. Comparing with CurrentVal skips those, so loading does not write
                     // back.
-                    if (cur2 != cfgItem.CurrentVal)
+                    if (shownValue != cfgItem.CurrentVal)
                     {
                         // The item count must equal Values.Count. While the enum list is still
                         // being built the counts can differ, and no write happens in that state.
-                        if (cur.Items.Count == cfgItem.Values.Count)
+                        if (comboBox.Items.Count == cfgItem.Values.Count)
                         {
-                            SetNewRawValue(cfgItem, cur1, cur2);
+                            SetNewRawValue(cfgItem, rawValue, shownValue);
                         }
                     }
             }
@@ -385,10 +385,10 @@ namespace BusLink2.View
                     // A value of n bytes is sent as (n + 1) / 2 words, lowest word first. For
                     // example, with 3 bytes the value 0x012345 becomes two words, 0x2345 at the
                     // base address and 0x0001 at the next one.
-                    int byteCount = ((cfgItem.Bytes + 1) / 2);
+                    int wordCount = ((cfgItem.Bytes + 1) / 2);
                     // A uint fills at most two words, so any higher words stay zero.
-                    ushort[] data = new ushort[byteCount];
-                    for (int i = 0; i < byteCount && i < 2; i++)
+                    ushort[] data = new ushort[wordCount];
+                    for (int i = 0; i < wordCount && i < 2; i++)
                     {
                         data[i] = (ushort)(parsedValue >> (i * 16) & 0xFFFF);
                     }
@@ -419,14 +419,14 @@ namespace BusLink2.View
 
             if (newValue.Length <= cfgItem.Bytes)
             {
-                int byteCount = ((cfgItem.Bytes + 1) / 2);
+                int wordCount = ((cfgItem.Bytes + 1) / 2);
                 // The buffer is padded to a whole number of words, so a string shorter than Bytes
                 // is filled with '\0' characters. With an odd byte count, the final high byte is
                 // also '\0'.
-                char[] asciiChars = new char[byteCount * 2];
+                char[] asciiChars = new char[wordCount * 2];
                 Array.Copy(newValue.ToCharArray(), asciiChars, newValue.Length);
-                ushort[] data = new ushort[byteCount];
-                for (int i = 0; i < byteCount; i++)
+                ushort[] data = new ushort[wordCount];
+                for (int i = 0; i < wordCount; i++)
                 {
                     // Two characters are packed into each word, with the first character in the
                     // low byte. For example, "AB" becomes 0x4241. Only the low 8 bits of each char
@@ -470,7 +470,7 @@ namespace BusLink2.View
             int offset = cfgItem.Bus_link_addr;
 
             List<Request> requests = new List<Request>();
-            var succesAll = true;
+            var allSucceeded = true;
             for (int i = 0; i < numberOfRequests; i++)
             {
                 ushort busAddr = (ushort)(offset + i);
@@ -487,7 +487,7 @@ namespace BusLink2.View
                         {
                             requests[j].cancel();
                         }
-                        succesAll = false;
+                        allSucceeded = false;
                     }
                 }, busAddr, data[i]));
 
@@ -500,7 +500,7 @@ namespace BusLink2.View
             {
                 // An enum dropdown keeps its options; only the shown text is stored, or the
                 // selection is put back on failure.
-                if (succesAll)
+                if (allSucceeded)
                 {
                     cfgItem.CurrentVal = valueToSet;
                     if (!cfgItem.Selection)
