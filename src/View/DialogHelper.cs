@@ -131,7 +131,7 @@ namespace BusLink2.View
             folderBrowserDialog.SelectedPath = defaultFolder;
             folderBrowserDialog.ShowNewFolderButton = true;
 
-            bool shouldContinue;
+            bool done;
             do
             {
                 if (folderBrowserDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -141,16 +141,15 @@ namespace BusLink2.View
                         if (FileHelper.HasWriteAccess(folderBrowserDialog.SelectedPath))
                         {                            
                             diaInfo = new DialogInfo() { Ok = true, Path = folderBrowserDialog.SelectedPath };
-                            // Here shouldContinue = true ends the loop; false shows the dialog
-                            // again.
-                            shouldContinue = true;
+                            // done = true ends the loop; false shows the dialog again.
+                            done = true;
                         }
                         else
                         {
                             // translate is false because this text is literal, not a translation
                             // key.
                             ShowFailedDialog("Error", "You don't have permission to save in this location.\nContact the administrator to obtain permission.", false);
-                            shouldContinue = false;
+                            done = false;
                         }
                     }
                     else
@@ -159,15 +158,15 @@ namespace BusLink2.View
                         // The dialog reopens at the parent of the missing folder. Example:
                         // C:\Data\Old becomes C:\Data.
                         folderBrowserDialog.SelectedPath = folderBrowserDialog.SelectedPath.Substring(0, folderBrowserDialog.SelectedPath.LastIndexOf("\\"));
-                        shouldContinue = false;
+                        done = false;
                     }
                 }
                 else
                 {
-                    shouldContinue = true;
+                    done = true;
                 }
             }
-            while (!shouldContinue);
+            while (!done);
 
             return diaInfo;
         }
@@ -339,14 +338,14 @@ namespace BusLink2.View
 
         internal static void ShowErrorDialog(string error)
         {        
-            CustomMessageBox ds = new CustomMessageBox("OK_BUTTON");
+            CustomMessageBox msgbox = new CustomMessageBox("OK_BUTTON");
             // Queued on the dispatcher, so this returns before the box is shown.
-            ds.showNonBlockingDialog("MESSAGE_BOX_TITLE_SET_VALUE_FAILED", error, System.Drawing.SystemIcons.Warning);
+            msgbox.showNonBlockingDialog("MESSAGE_BOX_TITLE_SET_VALUE_FAILED", error, System.Drawing.SystemIcons.Warning);
         }
         internal static void ShowAnyErrorDialog(string error)
         {
-            CustomMessageBox ds = new CustomMessageBox("OK_BUTTON");
-            ds.showNonBlockingDialog("ERROR", error, System.Drawing.SystemIcons.Warning);
+            CustomMessageBox msgbox = new CustomMessageBox("OK_BUTTON");
+            msgbox.showNonBlockingDialog("ERROR", error, System.Drawing.SystemIcons.Warning);
         }
 
         private static string getPath(PathType pathType)
