@@ -22,7 +22,7 @@ namespace BusLink2.View
         /// Must equal the 22-pixel help column in the XAML, so the collapsed help strip and the
         /// initial layout agree.
         /// </summary>
-        private const int HELP_COLAPSED_WIDTH = 22;
+        private const int HELP_COLLAPSED_WIDTH = 22;
         private const int HELP_EXPANDED_WIDTH = 300;
 
         private MenuManager _menuManager = new MenuManager();
@@ -239,7 +239,7 @@ namespace BusLink2.View
 
         private void expander_help_Collapsed(object sender, RoutedEventArgs e)
         {
-            grid_main.ColumnDefinitions[1].Width = new GridLength(HELP_COLAPSED_WIDTH);
+            grid_main.ColumnDefinitions[1].Width = new GridLength(HELP_COLLAPSED_WIDTH);
             UserControl selectedUserControl = (((TabItem)tabControl_main.SelectedItem).Content as UserControl);
             if (selectedUserControl != null)
                 selectedUserControl.Width = tabControl_main.ActualWidth;
@@ -252,9 +252,9 @@ namespace BusLink2.View
         {
             // Keeps the help column from being dragged narrower than the collapsed strip with the
             // splitter.
-            if (grid_main.ColumnDefinitions[1].Width.Value < HELP_COLAPSED_WIDTH)
+            if (grid_main.ColumnDefinitions[1].Width.Value < HELP_COLLAPSED_WIDTH)
             {
-                grid_main.ColumnDefinitions[1].Width = new GridLength(HELP_COLAPSED_WIDTH);
+                grid_main.ColumnDefinitions[1].Width = new GridLength(HELP_COLLAPSED_WIDTH);
             }
 
             // resize dynamically alle headeritems
@@ -405,9 +405,7 @@ namespace BusLink2.View
 
             SetTabsInDisconnectedState();
 
-            string runStatusString = UILanguage.getTranslation("NA");
-
-            label_runStatus.Content = runStatusString;
+            label_runStatus.Content = UILanguage.getTranslation("NA");
 
         }
 
