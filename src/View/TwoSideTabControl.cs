@@ -106,7 +106,7 @@ namespace BusLink2.View
             if (m_rightTabControl.SelectedIndex != -1)
             {
                 // RIGHT index is selected, keep it on top
-                colapseLeft();
+                collapseLeft();
                 expandRight();
                 m_topControl = m_rightTabControl;
             }
@@ -115,7 +115,7 @@ namespace BusLink2.View
                 // clickable.
                 Panel.SetZIndex(m_rightTabControl, 0);
                 Panel.SetZIndex(m_leftTabControl, -1);
-                colapseRight();
+                collapseRight();
                 expandLeft();
                 m_topControl = m_leftTabControl;
             }
@@ -153,7 +153,7 @@ namespace BusLink2.View
             Panel.SetZIndex(m_rightTabControl, 0);
             Panel.SetZIndex(m_leftTabControl, -1);
 
-            colapseRight();
+            collapseRight();
             expandLeft();
             m_topControl     = m_leftTabControl;
             SelectedItem     = m_leftTabControl.SelectedItem;
@@ -177,7 +177,7 @@ namespace BusLink2.View
             Panel.SetZIndex(m_leftTabControl, 0);
             Panel.SetZIndex(m_rightTabControl, -1);
 
-            colapseLeft();
+            collapseLeft();
             expandRight();
             m_topControl     = m_rightTabControl;
             SelectedItem     = m_rightTabControl.SelectedItem;
@@ -195,8 +195,8 @@ namespace BusLink2.View
             m_rightTabControl.Height              = ActualHeight;
         }
 
-        // Colapse the RIGHT tab TAB key, set the width and height
-        private void colapseRight()
+        // Collapse the RIGHT tab TAB key, set the width and height
+        private void collapseRight()
         {
             m_rightTabControl.HorizontalAlignment = HorizontalAlignment.Right;
             m_rightTabControl.VerticalAlignment   = VerticalAlignment.Top;
@@ -215,8 +215,8 @@ namespace BusLink2.View
             m_leftTabControl.Height              = ActualHeight;
         }
 
-        // Colapse the LEFT tab TAB key, set the width and height
-        private void colapseLeft()
+        // Collapse the LEFT tab TAB key, set the width and height
+        private void collapseLeft()
         {
             m_leftTabControl.HorizontalAlignment = HorizontalAlignment.Left;
             m_leftTabControl.VerticalAlignment   = VerticalAlignment.Top;
