@@ -333,10 +333,10 @@ namespace BusLink2.View
             }
 
 
-            string filename = Settings.Default.AutoLogFileType;
+            string fileType = Settings.Default.AutoLogFileType;
             // The file name is built from the work order number, the current time and the
             // configured file type setting.
-            string filenameString = "WO_" + _currentActuator.GetWONumber() + "_log_" + String.Format("{0:yyyyMd hhmmss}", DateTime.Now) + filename;
+            string filenameString = "WO_" + _currentActuator.GetWONumber() + "_log_" + String.Format("{0:yyyyMd hhmmss}", DateTime.Now) + fileType;
 
             Snapshot s = new Snapshot(chart_monitor.YAxes, index, filenameString);
             // Returns the number to the pool when the snapshot closes so it can be reused.
@@ -384,8 +384,7 @@ namespace BusLink2.View
             };
 
             // New snapshot tabs are added after the last tab, so they follow the real time view.
-            int snapshotCount = tabControl_monitor.Items.Count;
-            tabControl_monitor.Items.Insert(snapshotCount, item);
+            tabControl_monitor.Items.Insert(tabControl_monitor.Items.Count, item);
             s.setData(chart_monitor.getVisibleData());
 
             SnapshotManager.AddSnapshot(s);
