@@ -44,17 +44,17 @@ namespace BusLink2.View
 
             foreach (string lang in languages)
             {
-                ComboBoxItem con = new ComboBoxItem();
-                con.Tag = lang;
-                con.Content = UILanguage.getTranslation(lang);
-                comboBox_languageSelector.Items.Add(con);
+                ComboBoxItem languageItem = new ComboBoxItem();
+                languageItem.Tag = lang;
+                languageItem.Content = UILanguage.getTranslation(lang);
+                comboBox_languageSelector.Items.Add(languageItem);
 
                 //Set the selection to the index of item that's current user language
                 if (lang == language)
                 {
                     // Setting the selection here raises SelectionChanged, but SetLanguage writes
                     // nothing when the value equals the stored setting.
-                    comboBox_languageSelector.SelectedItem = con;
+                    comboBox_languageSelector.SelectedItem = languageItem;
                 }
             }
 
