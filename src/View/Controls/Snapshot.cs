@@ -148,17 +148,17 @@ namespace BusLink2.View.Controls
         public byte[] getImage()
         {
             // Create a memory stream
-            MemoryStream fs = new MemoryStream();
+            MemoryStream stream = new MemoryStream();
 
             // Create an exporter
             OxyPlot.Wpf.PngExporter exporter = new OxyPlot.Wpf.PngExporter();
             exporter.Resolution = 100;
 
             // Export the chart as a PNG
-            exporter.Export(this.chart.getPlotModel(), fs);
+            exporter.Export(this.chart.getPlotModel(), stream);
 
             // Return the bytes of the PNG
-            return fs.ToArray();
+            return stream.ToArray();
         }
 
         // The event handler for when the user checks the checkbox that should show legends in the chart
