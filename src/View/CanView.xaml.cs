@@ -138,7 +138,7 @@ namespace BusLink2.View
         {
             // Limits are set before the combo box changes so the address tweaker already uses the
             // new protocol's range.
-            setCanAddresMinMax(interfaceSelection);
+            setCanAddressMinMax(interfaceSelection);
 
             canTypeParam.Value = interfaceSelection;
             unappliedChangesItems.Clear();
@@ -148,7 +148,7 @@ namespace BusLink2.View
             raiseValueChanged();
         }
 
-        private void setCanAddresMinMax(int interfaceSelection)
+        private void setCanAddressMinMax(int interfaceSelection)
         {
             // Type 32 allows addresses 128 to 247, type 35 allows 1 to 127; any other value leaves
             // the current limits as they are.
@@ -177,7 +177,7 @@ namespace BusLink2.View
                 var newInterfaceSelection = (int)comboBox_canTypes.SelectedValue;
                 var oldInterfaceSelection = (int)canTypeParam.Value;
 
-                setCanAddresMinMax(newInterfaceSelection);
+                setCanAddressMinMax(newInterfaceSelection);
                 // Starts from the device address so the new limits apply to it, not to an earlier
                 // pending edit.
                 tweak_canAddress.UnappliedValue = currentCanAddress;
@@ -224,7 +224,7 @@ namespace BusLink2.View
 
             // Restores the limits of the stored type before the address is reverted, so the old
             // address falls in range.
-            setCanAddresMinMax((int)canTypeParam.Value);
+            setCanAddressMinMax((int)canTypeParam.Value);
             
             tweak_canAddress.RevertChange();
 

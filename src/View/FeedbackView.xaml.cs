@@ -479,9 +479,9 @@ namespace BusLink2.View
             // The value is captured now, so a later checkbox change does not alter what the
             // callback stores.
             bool scaleFeedbackToVeos = (bool)checkBox_scaleFeedbackToVirtualEos.IsChecked;
-            icActuator.SetScaleFeedbackToVeos(delegate (bool succes)
+            icActuator.SetScaleFeedbackToVeos(delegate (bool success)
             {
-                if (succes)
+                if (success)
                 {
                     _scaleFeedbackToVeos = scaleFeedbackToVeos;
                     _scaleFeedbackToVeosParam.Value = _scaleFeedbackToVeos;
