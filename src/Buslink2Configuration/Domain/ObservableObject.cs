@@ -10,12 +10,12 @@ namespace BusLink2.Buslink2Configuration.Domain
 
     protected void onPropertyChanged( [CallerMemberName] string propertyName = null )
     {
-      this.PropertyChanged?.Invoke( (object) this, new PropertyChangedEventArgs( propertyName ) );
+      this.PropertyChanged?.Invoke( this, new PropertyChangedEventArgs( propertyName ) );
     }
 
     protected bool setProperty<T>( ref T field, T value, [CallerMemberName] string name = null )
     {
-      bool flag = false;
+      bool changed = false;
       // Equal values change nothing and raise no event; the false result tells callers nothing was
       // set.
       if ( !EqualityComparer<T>.Default.Equals( field, value ) )
@@ -23,9 +23,9 @@ namespace BusLink2.Buslink2Configuration.Domain
         // Assigned before notifying so handlers read the new value.
         field = value;
         this.onPropertyChanged( name );
-        flag = true;
+        changed = true;
       }
-      return flag;
+      return changed;
     }
   }
 }
