@@ -48,24 +48,22 @@ namespace BusLink2.Buslink2Configuration.Domain
                 {
                     Parameter parameter = sender as Parameter;
                     DebugPrinter.PrintEventMessage(string.Format("parameterPropertyChanged: {0}", parameter), System.ConsoleColor.Black);
-                    // Despite its name, this holds the sender's new pending value and not a
-                    // difference.
-                    int valueDifference = (sender as Parameter).UnappliedValue;
+                    int newValue = parameter.UnappliedValue;
                     int oldValue = oldValues[parameter];
-                    if (valueDifference > oldValue)
+                    if (newValue > oldValue)
                     {
                         // After an increase, each larger value is copied to the one before it.
                         // Because the loop runs forward, e.g. [3,2,5] becomes [3,5,5] and not
                         // [5,5,5].
                         parameterIncremented();
                     }
-                    else if (valueDifference < oldValue)
+                    else if (newValue < oldValue)
                     {
                         // After a decrease, each smaller value is copied to the one after it, e.g.
                         // [5,1,4] becomes [5,1,1].
                         parameterDecremented();
                     }
-                    oldValues[parameter] = valueDifference;
+                    oldValues[parameter] = newValue;
                 }
             }
 
