@@ -29,7 +29,7 @@ namespace BusLink2.Buslink2Configuration.Domain
         /// </summary>
         public RangeParameter createDeadZoneHallCountsParameter(string iniName, string name)
         {
-            int innerMaximum = initializationValues["NUMBER_OF_HALL_SHIFT_AT_LEARN"];
+            int hallMaximum = initializationValues["NUMBER_OF_HALL_SHIFT_AT_LEARN"];
             int pulsesPerRev = initializationValues["PULSES_PR_REV"];
             int travelPerRev = initializationValues["TRAVEL_PR_REV"];
 
@@ -37,19 +37,19 @@ namespace BusLink2.Buslink2Configuration.Domain
             // value into hall counts for the two inner bounds.
             IConverter converter = new Converter(0, pulsesPerRev, 0, travelPerRev);
             int innerMinimum = converter.ConvertBack(40);
-            int fiftyPercent = converter.ConvertBack(80);
+            int innerMaximum = converter.ConvertBack(80);
 
             var lengthUnit = createLengthUnit();
             // Percent is taken against the learned hall count, and the converter then follows
             // stroke length updates from the actuator status.
-            var percentUnit = createPercentOfStrokeLengthParameter(innerMaximum);
+            var percentUnit = createPercentOfStrokeLengthUnit(hallMaximum);
             var nativeUnit = new NativeUnit();
             // The list order sets the order in which units are offered, with the length unit first
             // and the raw native counts last.
             var units = new List<Unit> {lengthUnit, percentUnit, nativeUnit};
 
             var deadZoneHallCounts =
-                createLengthDependableDualRangeParameter(iniName, name, 0, innerMaximum, innerMinimum, fiftyPercent,
+                createLengthDependableDualRangeParameter(iniName, name, 0, hallMaximum, innerMinimum, innerMaximum,
                     units);
             return deadZoneHallCounts;
         }
@@ -58,7 +58,7 @@ namespace BusLink2.Buslink2Configuration.Domain
         {
             int hallMaximum = initializationValues["NUMBER_OF_HALL_SHIFT_AT_LEARN"];
             var lengthUnit = createLengthUnit();
-            var percentUnit = createPercentOfStrokeLengthParameter(hallMaximum);
+            var percentUnit = createPercentOfStrokeLengthUnit(hallMaximum);
             var nativeUnit = new NativeUnit();
             var units = new List<Unit> {lengthUnit, percentUnit, nativeUnit};
 
@@ -242,7 +242,7 @@ namespace BusLink2.Buslink2Configuration.Domain
         /// stroke length changes. The subscription is never removed, so the status keeps the
         /// converter alive.
         /// </summary>
-        private Unit createPercentOfStrokeLengthParameter(int numberOfHallPulsesAtLearn)
+        private Unit createPercentOfStrokeLengthUnit(int numberOfHallPulsesAtLearn)
         {
             var converter = new StrokeLengthToPercentConverter(numberOfHallPulsesAtLearn);
             var unit = new PercentUnit((IConverter)converter);
