@@ -72,8 +72,8 @@ namespace BusLink2.Buslink2Configuration.Domain
         /// </summary>
         public RangeParameter createCurrentLimitParameter(string iniName, string name)
         {
-            var isIn = iniName.Contains("OUT");
-            int maximum = initializationValues["OVERLOAD_CALVORO_MAX_" + (isIn ? "UP" : "DOWN")];
+            var isOut = iniName.Contains("OUT");
+            int maximum = initializationValues["OVERLOAD_CALVORO_MAX_" + (isOut ? "UP" : "DOWN")];
 
             int currentScaleFactor = initializationValues["CURRENT_SCALE_FACTOR"];
             // Maps ADC counts 0..adcMax onto 0..CURRENT_SCALE_FACTOR/100. For example, a scale
