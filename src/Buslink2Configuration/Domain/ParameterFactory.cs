@@ -48,10 +48,8 @@ namespace BusLink2.Buslink2Configuration.Domain
             // and the raw native counts last.
             var units = new List<Unit> {lengthUnit, percentUnit, nativeUnit};
 
-            var deadZoneHallCounts =
-                createLengthDependableDualRangeParameter(iniName, name, 0, hallMaximum, innerMinimum, innerMaximum,
-                    units);
-            return deadZoneHallCounts;
+            return createLengthDependableDualRangeParameter(iniName, name, 0, hallMaximum, innerMinimum, innerMaximum,
+                units);
         }
 
         public RangeParameter createHallCountsParameter(string iniName, string name)
@@ -62,8 +60,7 @@ namespace BusLink2.Buslink2Configuration.Domain
             var nativeUnit = new NativeUnit();
             var units = new List<Unit> {lengthUnit, percentUnit, nativeUnit};
 
-            var deadZoneHallCounts = createLengthDependableRangeParameter(iniName, name, 0, hallMaximum, units);
-            return deadZoneHallCounts;
+            return createLengthDependableRangeParameter(iniName, name, 0, hallMaximum, units);
         }
 
         /// <summary>
@@ -84,9 +81,8 @@ namespace BusLink2.Buslink2Configuration.Domain
             // The configuration value is wrapped with the maximum so that the current limit value
             // can take the upper bound into account.
             var configurationValue = new CurrentLimitConfigurationValue(configurationData.Get(iniName), maximum);
-            var currentLimit = createRangeParameter(configurationValue, name, 0, maximum,
+            return createRangeParameter(configurationValue, name, 0, maximum,
                 new List<Unit> { currentUnit, new PercentUnit(maximum), nativeUnit });
-            return currentLimit;
         }
 
         public Parameter createPercentageParameter(string iniName, string name)
@@ -95,8 +91,7 @@ namespace BusLink2.Buslink2Configuration.Domain
             // percentage itself, limited to 0..100.
             var percentageUnit = new Unit(UILanguage.getTranslation("UNIT_PERCENT"), new NoConverter(), new PercentFormatter());
 
-            var percentage = createRangeParameter(iniName, name, 0, 100, percentageUnit);
-            return percentage;
+            return createRangeParameter(iniName, name, 0, 100, percentageUnit);
         }
 
         public RangeParameter createRangeParameter(string iniName, string name, int minimum, int maximum, List<Unit> units)
@@ -245,7 +240,7 @@ namespace BusLink2.Buslink2Configuration.Domain
         private Unit createPercentOfStrokeLengthUnit(int numberOfHallPulsesAtLearn)
         {
             var converter = new StrokeLengthToPercentConverter(numberOfHallPulsesAtLearn);
-            var unit = new PercentUnit((IConverter)converter);
+            var unit = new PercentUnit(converter);
             actuatorStatus.StrokeLengthUpdatedHandler += () =>
             {
                 converter.NumberOfHallPulsesAtLearn = actuatorStatus.StrokeLength;
