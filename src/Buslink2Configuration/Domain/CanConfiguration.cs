@@ -32,13 +32,13 @@ namespace BusLink2.Buslink2Configuration.Domain {
 		public CanConfiguration(Parameter canTypeParameter, RangeParameter canAddressParameter) : base("CAN", new List<IConfigurable> { canTypeParameter, canAddressParameter }) {
 			this.CanTypeParameter = canTypeParameter;
 			this.CanAddressParameter = canAddressParameter;
-			canTypeParameter.PropertyChanged += canTypeTypePropertyChanged;
+			canTypeParameter.PropertyChanged += canTypePropertyChanged;
 			// Applies the range once at construction so the address is valid before the user
 			// changes anything.
 			updateCanAddress();
 		}
 
-		private void canTypeTypePropertyChanged(object sender, PropertyChangedEventArgs args) {
+		private void canTypePropertyChanged(object sender, PropertyChangedEventArgs args) {
 			if (args.PropertyName.Equals("UnappliedValue")) {
 				updateCanAddress();
 			}
