@@ -139,14 +139,14 @@ namespace BusLink2.Buslink2Configuration.Domain
             // Raw 0 to 100 is paired with 0.0 to 10.0 V for voltage feedback.
             Unit voltageUnit = new Unit(UILanguage.getTranslation("UNIT_VOLTAGE"), new Converter(0, 100, 0.0, 10.0), new VoltageFormatter());
             List<Unit> voltage_unitsList = new List<Unit> { voltageUnit, percentUnit, nativeUnit };
-            Unit frequency_unitsList = new Unit("Hz", new NoConverter(), new PwmFrequencyFormatter());
+            Unit frequencyUnit = new Unit("Hz", new NoConverter(), new PwmFrequencyFormatter());
 
             Parameter pwm_low_target = this.parameterFactory.createRangeParameter(cal_val_low, UILanguage.getTranslation("FEEDBACK_PWM_IN_TITLE"), 0, 100, percentUnit);
             Parameter pwm_high_target = this.parameterFactory.createRangeParameter(cal_val_high, UILanguage.getTranslation("FEEDBACK_PWM_OUT_TITLE"), 0, 100, percentUnit);
             // The PWM frequency is limited to raw 75 to 150. The raw value combines the PWM value
             // and the count selector, and PwmFrequencyFormatter renders it in Hz.
             Parameter pwm_frequency_target = this.parameterFactory.createRangeParameter(
-                pwm_frequency, UILanguage.getTranslation("FEEDBACK_PWM_FREQ_TITLE"), 75, 150, frequency_unitsList);
+                pwm_frequency, UILanguage.getTranslation("FEEDBACK_PWM_FREQ_TITLE"), 75, 150, frequencyUnit);
             Parameter current_low_target = this.parameterFactory.createRangeParameter(cal_val_low, UILanguage.getTranslation("FEEDBACK_CURRENT_MIN_TITLE"), 18, 91, current_unitsList);
             Parameter current_high_target = this.parameterFactory.createRangeParameter(cal_val_high, UILanguage.getTranslation("FEEDBACK_CURRENT_MAX_TITLE"), 18, 91, current_unitsList);
             Parameter voltage_low_target = this.parameterFactory.createRangeParameter(cal_val_low, UILanguage.getTranslation("FEEDBACK_VOLTAGE_MIN_TITLE"), 0, 100, voltage_unitsList);
