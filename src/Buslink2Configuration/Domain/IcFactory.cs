@@ -114,12 +114,12 @@ namespace BusLink2.Buslink2Configuration.Domain
             // configurations list below.
             Dictionary<int, string> feedBackOptions = new Dictionary<int, string>
                 {
-                    { 0, UILanguage.getTranslation("FEEDBACK_NONE") },
-                    { 1, UILanguage.getTranslation("FEEDBACK_PWM") },
-                    { 2, UILanguage.getTranslation("FEEDBACK_SINGLE_HALL") },
-                    { 3, UILanguage.getTranslation("FEEDBACK_CURRENT") },
-                    { 4, UILanguage.getTranslation("FEEDBACK_VOLTAGE") },
-                    { 5, UILanguage.getTranslation("FEEDBACK_LIN") },
+                    { FeedbackConfiguration.NONE, UILanguage.getTranslation("FEEDBACK_NONE") },
+                    { FeedbackConfiguration.PWM, UILanguage.getTranslation("FEEDBACK_PWM") },
+                    { FeedbackConfiguration.SINGLE_HALL, UILanguage.getTranslation("FEEDBACK_SINGLE_HALL") },
+                    { FeedbackConfiguration.CURRENT, UILanguage.getTranslation("FEEDBACK_CURRENT") },
+                    { FeedbackConfiguration.VOLTAGE, UILanguage.getTranslation("FEEDBACK_VOLTAGE") },
+                    { FeedbackConfiguration.LIN, UILanguage.getTranslation("FEEDBACK_LIN") },
                 };
 
             TypeParameter feedBackTypeParameter = this.parameterFactory.createTypeParameter(
