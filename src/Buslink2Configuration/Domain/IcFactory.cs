@@ -221,21 +221,21 @@ namespace BusLink2.Buslink2Configuration.Domain
             Parameter controlInputFunctionSelectorParameter;
             switch (initializationValues["DEFAULT_CONTROL_INPUT_FUNCTION_SELECTOR"])
             {
-                case 1:
-                case 2:
-                case 4:
-                case 5:
+                case ControlInputService.PROPORTIONAL_PWM_SINGLE:
+                case ControlInputService.PROPORTIONAL_PWM_DUAL:
+                case ControlInputService.SERVO_PWM_SINGLE:
+                case ControlInputService.SERVO_PWM_DUAL:
                     {
                         controlInputFunctionSelectorParameter = parameterFactory.createTypeParameter(
                             "CONTROL_INPUT_FUNCTION_SELECTOR",
                             UILanguage.getTranslation("LABEL_CONTROL_INPUT_TYPE"),
                             new Dictionary<int, string>
                                 {
-                                    { 0, UILanguage.getTranslation("CONTROL_INPUT_IC") },
-                                    { 1, UILanguage.getTranslation("CONTROL_INPUT_PROP_PWM_SINGLE") },
-                                    { 2, UILanguage.getTranslation("CONTROL_INPUT_PROP_PWM_DUAL") },
-                                    { 4, UILanguage.getTranslation("CONTROL_INPUT_SERVO_PWM_SINGLE") },
-                                    { 5, UILanguage.getTranslation("CONTROL_INPUT_SERVO_PWM_DUAL") },
+                                    { ControlInputService.IC, UILanguage.getTranslation("CONTROL_INPUT_IC") },
+                                    { ControlInputService.PROPORTIONAL_PWM_SINGLE, UILanguage.getTranslation("CONTROL_INPUT_PROP_PWM_SINGLE") },
+                                    { ControlInputService.PROPORTIONAL_PWM_DUAL, UILanguage.getTranslation("CONTROL_INPUT_PROP_PWM_DUAL") },
+                                    { ControlInputService.SERVO_PWM_SINGLE, UILanguage.getTranslation("CONTROL_INPUT_SERVO_PWM_SINGLE") },
+                                    { ControlInputService.SERVO_PWM_DUAL, UILanguage.getTranslation("CONTROL_INPUT_SERVO_PWM_DUAL") },
                                 });
                         // PWM inputs are shown as percent of 1000, over raw 0 to 1000.
                         Unit unit = new PercentUnit(1000);
@@ -281,7 +281,7 @@ namespace BusLink2.Buslink2Configuration.Domain
                         Dictionary<int, IConfigurable> controlInputConfigurations = new Dictionary<int, IConfigurable>();
                         // Mode 0 is an empty configuration. The indexer is used here, and Add for
                         // the other entries, so a second entry for an existing key would throw.
-                        controlInputConfigurations[0] = new Configuration("IC");
+                        controlInputConfigurations[ControlInputService.IC] = new Configuration("IC");
 
                         // Dual proportional checks each direction separately against the valid
                         // range. The composite checker combines the two.
@@ -310,10 +310,10 @@ namespace BusLink2.Buslink2Configuration.Domain
                             "Servo Dual", commonValidRangeConfiguration, new List<IConfigurable> { servoDualInnerConfiguration, servoDualOuterConfiguration }, servoDualRangeChecker);
                         // The keys must match the selector options offered above: 1 and 2 are
                         // proportional, 4 and 5 are servo.
-                        controlInputConfigurations.Add(1, proportionalSingle);
-                        controlInputConfigurations.Add(2, proportionalDual);
-                        controlInputConfigurations.Add(4, servoSingle);
-                        controlInputConfigurations.Add(5, servoDual);
+                        controlInputConfigurations.Add(ControlInputService.PROPORTIONAL_PWM_SINGLE, proportionalSingle);
+                        controlInputConfigurations.Add(ControlInputService.PROPORTIONAL_PWM_DUAL, proportionalDual);
+                        controlInputConfigurations.Add(ControlInputService.SERVO_PWM_SINGLE, servoSingle);
+                        controlInputConfigurations.Add(ControlInputService.SERVO_PWM_DUAL, servoDual);
 
                         ControlInputService controlInputConfigurationService = new ControlInputService(
                             UILanguage.getTranslation("CONTROL_INPUT_TAB"), this.changeLog, this.summary, controlInputFunctionSelectorParameter, controlInputConfigurations);
@@ -327,10 +327,10 @@ namespace BusLink2.Buslink2Configuration.Domain
 
                     break;
                 // With a default of 0 (IC), no control input tab is created.
-                case 0:
+                case ControlInputService.IC:
                     break;
-                case 3:
-                case 6:
+                case ControlInputService.PROPORTIONAL_4_20_mA:
+                case ControlInputService.SERVO_4_20_mA:
                 default:
                     {
                         controlInputFunctionSelectorParameter = parameterFactory.createTypeParameter(
@@ -338,9 +338,9 @@ namespace BusLink2.Buslink2Configuration.Domain
                             UILanguage.getTranslation("LABEL_CONTROL_INPUT_TYPE"),
                             new Dictionary<int, string>
                                 {
-                                    { 0, UILanguage.getTranslation("CONTROL_INPUT_IC") },
-                                    { 3, UILanguage.getTranslation("CONTROL_INPUT_PROP_4_20_mA") },
-                                    { 6, UILanguage.getTranslation("CONTROL_INPUT_SERVO_4_20_mA") },
+                                    { ControlInputService.IC, UILanguage.getTranslation("CONTROL_INPUT_IC") },
+                                    { ControlInputService.PROPORTIONAL_4_20_mA, UILanguage.getTranslation("CONTROL_INPUT_PROP_4_20_mA") },
+                                    { ControlInputService.SERVO_4_20_mA, UILanguage.getTranslation("CONTROL_INPUT_SERVO_4_20_mA") },
                                 });
 
                         // For 4 to 20 mA inputs, raw 0 to 1000 is paired with 4 to 20 mA for
@@ -384,9 +384,9 @@ namespace BusLink2.Buslink2Configuration.Domain
                         // Only single modes exist for 4 to 20 mA: 3 is proportional and 6 is
                         // servo, matching the selector options.
                         Dictionary<int, IConfigurable> controlInputConfigurations = new Dictionary<int, IConfigurable>();
-                        controlInputConfigurations[0] = new Configuration("IC");
-                        controlInputConfigurations.Add(3, proportionalSingle);
-                        controlInputConfigurations.Add(6, servoSingle);
+                        controlInputConfigurations[ControlInputService.IC] = new Configuration("IC");
+                        controlInputConfigurations.Add(ControlInputService.PROPORTIONAL_4_20_mA, proportionalSingle);
+                        controlInputConfigurations.Add(ControlInputService.SERVO_4_20_mA, servoSingle);
 
                         ControlInputService controlInputConfigurationService = new ControlInputService(
                             UILanguage.getTranslation("CONTROL_INPUT_TAB"), this.changeLog, this.summary, controlInputFunctionSelectorParameter, controlInputConfigurations);
