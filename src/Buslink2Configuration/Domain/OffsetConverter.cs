@@ -24,7 +24,7 @@ namespace BusLink2.Buslink2Configuration.Domain
 
         public int ConvertBack(double realValue)
         {
-            return converter.ConvertBack(realValue + offset); ;
+            return converter.ConvertBack(realValue + offset);
         }
     }
 }
