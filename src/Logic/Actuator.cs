@@ -13,7 +13,7 @@ namespace BusLink2.Logic
     /// </summary>
     public abstract class Actuator : IPdfReportable
     {
-        protected const uint STOP_AND_RUN_TIMOUT = 500;
+        protected const uint STOP_AND_RUN_TIMEOUT = 500;
 
         public event Action<int, double> PositionUpdated;
         public event Action<int, double> CurrentUpdated;
@@ -649,14 +649,14 @@ namespace BusLink2.Logic
         /// Works the same way as GetMultipleParameterValues. An empty dictionary never calls the
         /// callback. ElementAt makes each step scan the dictionary again.
         /// </summary>
-        public void SetMultipleParameterValues(Action<bool> callback, Dictionary<string, int> paramterValuePairs)
+        public void SetMultipleParameterValues(Action<bool> callback, Dictionary<string, int> parameterValuePairs)
         {
             int parameterGetCount = 0;
             bool error = false;
-            for (var index = 0; index < paramterValuePairs.Count; index++)
+            for (var index = 0; index < parameterValuePairs.Count; index++)
             {
-                var parameter = paramterValuePairs.ElementAt(index).Key;
-                var value = paramterValuePairs.ElementAt(index).Value;
+                var parameter = parameterValuePairs.ElementAt(index).Key;
+                var value = parameterValuePairs.ElementAt(index).Value;
                 SetParameterValue((result) =>
                 {
                     if (!error)
@@ -664,7 +664,7 @@ namespace BusLink2.Logic
                         if (result)
                         {
                             parameterGetCount++;
-                            if (parameterGetCount == paramterValuePairs.Count)
+                            if (parameterGetCount == parameterValuePairs.Count)
                                 callback(true);
                         }
                         else

@@ -15,7 +15,7 @@ namespace BusLink2.Logic
 		private const string SW_NUMBER_FORMAT = "SW0{0}V{1}-{2}";
 
 		// Operation timeouts
-		protected const uint RUN_TO_POS_TIMOUT = 300;
+		protected const uint RUN_TO_POS_TIMEOUT = 300;
 
 		// Monitors
 		protected Monitor _voltageMonitor;
@@ -329,7 +329,7 @@ namespace BusLink2.Logic
 				RequestQueue.enqueueManyPrioritized(new Request[]
 				{
 					new StopRunRequest((response) => { }, this /* No point in checking response */ ),
-					new BlockingRequest((response) => { }, RUN_TO_POS_TIMOUT),
+					new BlockingRequest((response) => { }, RUN_TO_POS_TIMEOUT),
 					_runRequest
 				}, 1);
 			}
@@ -409,7 +409,7 @@ namespace BusLink2.Logic
 				RequestQueue.enqueueManyPrioritized(new Request[]
 				{
 					new StopRunRequest((response) => { }, this /* No point in checking response */ ),
-					new BlockingRequest((response) => { }, RUN_TO_POS_TIMOUT),
+					new BlockingRequest((response) => { }, RUN_TO_POS_TIMEOUT),
 					targetPosRequest,
 					_runRequest
 				}, 1);
@@ -426,7 +426,7 @@ namespace BusLink2.Logic
 
 		public override System.Threading.Tasks.Task StopRun()
 		{
-			System.Threading.Tasks.TaskCompletionSource<object> taskCompetionSource = new System.Threading.Tasks.TaskCompletionSource<object>();
+			System.Threading.Tasks.TaskCompletionSource<object> taskCompletionSource = new System.Threading.Tasks.TaskCompletionSource<object>();
 
 			// Marked stopped before the stop is sent so status callbacks do not see a running
 			// state.
@@ -436,12 +436,12 @@ namespace BusLink2.Logic
 				_runningState = RunningState.Stopped;
 				_runRequest.cancel();
 				// Priority 0 puts the stop ahead of run requests queued at priority 1.
-				RequestQueue.enqueuePrioritized(new StopRunRequest((response) => { taskCompetionSource.SetResult(null); }, this /* No point in checking response */), 0);
+				RequestQueue.enqueuePrioritized(new StopRunRequest((response) => { taskCompletionSource.SetResult(null); }, this /* No point in checking response */), 0);
 			}
 			else // If already stopped, continue with the next request
-				taskCompetionSource.SetResult(null);
+				taskCompletionSource.SetResult(null);
 
-			return taskCompetionSource.Task;
+			return taskCompletionSource.Task;
 		}
 
 		/// <summary>

@@ -110,17 +110,17 @@ namespace BusLink2.Logic.Requests
             // After the switch to run mode, connecting with the two listed IDs is retried 10 times
             // at 100 ms intervals, about 1 s in total.
             U2lDriver.st_RunMode();
-            int linCongToRunResult = 0;
+            int linConfigToRunResult = 0;
             for (int i = 0; i < 10; ++i)
             {
                 Thread.Sleep(100);
-                linCongToRunResult = U2lDriver.lin_ConnectLinConfig(ASCII.GetBytes("LA35BUS"), ASCII.GetBytes("LA36BUS"));
-                if (linCongToRunResult == 0)
+                linConfigToRunResult = U2lDriver.lin_ConnectLinConfig(ASCII.GetBytes("LA35BUS"), ASCII.GetBytes("LA36BUS"));
+                if (linConfigToRunResult == 0)
                 {
                     return true;
                 }
             }
-            this.setResponse((object)0U, false, linCongToRunResult);
+            this.setResponse((object)0U, false, linConfigToRunResult);
             return false;
         }
 
