@@ -276,11 +276,11 @@ namespace BusLink2.Logic
                 if (_position != lastPosition)
                 {
                     int newLastTime = Environment.TickCount;
-                    double df = _position - lastPosition;
+                    double positionChange = _position - lastPosition;
                     // If two changes fall in the same tick, dt is 0 and the sample becomes
                     // infinity.
-                    double dt = (double)(newLastTime - lastTime) / 1000.0;
-                    double newActualSpeed = Math.Abs(df / dt);
+                    double dt = (newLastTime - lastTime) / 1000.0;
+                    double newActualSpeed = Math.Abs(positionChange / dt);
                     _actualSpeed = 0.75 * _actualSpeed + K * newActualSpeed;
                     raiseActualSpeedUpdated();
                     lastTime = newLastTime;
@@ -361,10 +361,10 @@ namespace BusLink2.Logic
             {
                 UInt32 reference = iniFile.getValue<UInt32>(sectionName, "Reference");
                 int lowBit = iniFile.getValue<int>(sectionName, "LowBit");
-                string d = iniFile.getValue<string>(sectionName, "Datatype");
+                string dataType = iniFile.getValue<string>(sectionName, "Datatype");
                 // An empty Datatype would throw here.
-                bool signed = d[0] == 'S';
-                UInt32 numBits = Convert.ToUInt32(d.Remove(0, 1));
+                bool signed = dataType[0] == 'S';
+                UInt32 numBits = Convert.ToUInt32(dataType.Remove(0, 1));
                 string name = sectionName;
 
                 if (sectionName.EndsWith("LSB"))
@@ -377,13 +377,13 @@ namespace BusLink2.Logic
                     continue;
                 }
 
-                string sf = "";
+                string scaleFactorName = "";
                 if (iniFile.getValue<string>(sectionName, "ScaleFactor") != null)
                 {
-                    sf = iniFile.getValue<string>(sectionName, "ScaleFactor");
+                    scaleFactorName = iniFile.getValue<string>(sectionName, "ScaleFactor");
                 }
 
-                var param = new InternalParameter_OLD((UInt16)reference, (byte)numBits, signed, (byte)lowBit, name, sf);
+                var param = new InternalParameter_OLD((UInt16)reference, (byte)numBits, signed, (byte)lowBit, name, scaleFactorName);
                 parameterList.Add(param);
             }
 
@@ -582,8 +582,7 @@ namespace BusLink2.Logic
             {
                 if (param.Name == parameter)
                 {
-                    UInt16 value = param.Address;
-                    return value.ToString();
+                    return param.Address.ToString();
                 }
             }
             return "";
@@ -651,7 +650,7 @@ namespace BusLink2.Logic
         /// </summary>
         public void SetMultipleParameterValues(Action<bool> callback, Dictionary<string, int> parameterValuePairs)
         {
-            int parameterGetCount = 0;
+            int parameterSetCount = 0;
             bool error = false;
             for (var index = 0; index < parameterValuePairs.Count; index++)
             {
@@ -663,8 +662,8 @@ namespace BusLink2.Logic
                     {
                         if (result)
                         {
-                            parameterGetCount++;
-                            if (parameterGetCount == parameterValuePairs.Count)
+                            parameterSetCount++;
+                            if (parameterSetCount == parameterValuePairs.Count)
                                 callback(true);
                         }
                         else
