@@ -39,7 +39,7 @@ namespace BusLink2.Logic.Requests
                 Thread.Sleep(50);                                                               
             }
 
-            this.setResponse((object)null, true, 0);
+            this.setResponse(null, true, 0);
         }
 
         public override string ToString()

@@ -24,11 +24,11 @@ namespace BusLink2.Logic.Requests
             int linActivateConfigResult = U2lDriver.lin_ActivateConfig(); // should not be replaced by DUMMY-DEVICE
             if (linActivateConfigResult == 0)
             {
-                this.setResponse((object)null, true, linActivateConfigResult);
+                this.setResponse(null, true, linActivateConfigResult);
             }
             else
             {
-                this.setResponse((object)null, false, linActivateConfigResult);
+                this.setResponse(null, false, linActivateConfigResult);
             }
         }
 

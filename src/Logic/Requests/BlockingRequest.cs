@@ -24,7 +24,7 @@ namespace BusLink2.Logic.Requests
         {
             Stopwatch timer = new Stopwatch();
             timer.Start();
-            while (timer.ElapsedMilliseconds < (long)this.m_ms)
+            while (timer.ElapsedMilliseconds < this.m_ms)
             {
                 if (this.m_allowIntermediate)
                 {
@@ -36,10 +36,10 @@ namespace BusLink2.Logic.Requests
                     }
                 }
                 else
-                    Thread.Sleep(Math.Max(1, (int)((double)this.m_ms * 0.1)));
+                    Thread.Sleep(Math.Max(1, (int)(this.m_ms * 0.1)));
             }
             timer.Stop();
-            this.setResponse((object)null, true, 0);
+            this.setResponse(null, true, 0);
         }
 
         public override string ToString()

@@ -16,7 +16,7 @@ namespace BusLink2.Logic.Requests
         protected override void onExecute()
         {
             byte num = U2lDriver.u2l_CloseDevice();
-            this.setResponse((object)null, num == (byte)1, (int)num);
+            this.setResponse(null, num == 1, num);
         }
 
         public override string ToString()

@@ -120,7 +120,7 @@ namespace BusLink2.Logic.Requests
                     return true;
                 }
             }
-            this.setResponse((object)0U, false, linConfigToRunResult);
+            this.setResponse(0U, false, linConfigToRunResult);
             return false;
         }
 
@@ -136,7 +136,7 @@ namespace BusLink2.Logic.Requests
                 if (U2lDriver.u2l_OpenSpecificDevice(buf) == 1)
                     return true;
             }
-            this.setResponse((object)null, false, 2);
+            this.setResponse(null, false, 2);
             return false;
         }
 
@@ -145,7 +145,7 @@ namespace BusLink2.Logic.Requests
             Thread.Sleep(50);
             byte[] response = new byte[16];
             int linConfigResult = DummyDevice.lin_ConnectAnyLinConfig(response, 1);
-            DebugPrinter.PrintEventMessage(string.Format("r={0}, buf={1}", (object)linConfigResult, (object)System.Text.Encoding.ASCII.GetString(response)), ConsoleColor.Black);
+            DebugPrinter.PrintEventMessage(string.Format("r={0}, buf={1}", linConfigResult, System.Text.Encoding.ASCII.GetString(response)), ConsoleColor.Black);
             if (linConfigResult == 0 && response[0] == 'L' && response[1] == 'A')
             {
                 string serverOutput = System.Text.Encoding.ASCII.GetString(response);
@@ -188,7 +188,7 @@ namespace BusLink2.Logic.Requests
                     IsBasic = output.EndsWith("B"),
                     ConfigName = output,
                     Name = output.Substring(0, 4) + "IC",
-                    IniFileName = Path.Combine(this.INI_PATH, "IC", string.Format("{0}.ini", (object)output))
+                    IniFileName = Path.Combine(this.INI_PATH, "IC", string.Format("{0}.ini", output))
                 };
             if (Regex.IsMatch(output, "LA[0-9]{2}CA"))
                 return new ConnectedDeviceInfo()
@@ -197,7 +197,7 @@ namespace BusLink2.Logic.Requests
                     IsBasic = output.EndsWith("B"),
                     ConfigName = output,
                     Name = output.Substring(0, 4) + "CAN",
-                    IniFileName = Path.Combine(this.INI_PATH, "Can", string.Format("{0}.ini", (object)output))
+                    IniFileName = Path.Combine(this.INI_PATH, "Can", string.Format("{0}.ini", output))
                 };
             if (Regex.IsMatch(output, "LA[0-9]{2}IO"))
                 return new ConnectedDeviceInfo()
@@ -206,9 +206,9 @@ namespace BusLink2.Logic.Requests
                     IsBasic = output.EndsWith("B"),
                     ConfigName = output,
                     Name = output.Substring(0, 4) + "IO-link",
-                    IniFileName = Path.Combine(this.INI_PATH, "Can", string.Format("{0}.ini", (object)output))
+                    IniFileName = Path.Combine(this.INI_PATH, "Can", string.Format("{0}.ini", output))
                 };
-            return (ConnectedDeviceInfo)null;
+            return null;
         }
 
         public override string ToString()

@@ -22,10 +22,10 @@ namespace BusLink2.Logic.Requests
             for (uint index = 0; index < 2U; ++index)
             {
                 num = U2lDriver.u2l_CloseDevice();
-                if (num == (byte)1)
+                if (num == 1)
                     break;
             }
-            this.setResponse((object)null, num == (byte)1, (int)num);
+            this.setResponse(null, num == 1, num);
         }
 
         public override string ToString()

@@ -36,7 +36,7 @@ namespace BusLink2.Logic.Requests
         deviceStrings = Encoding.ASCII.GetString(devices).TrimEnd('\0').Split('\t');
       }
 
-      this.setResponse((object) deviceStrings, true, (int) devicesFound);
+      this.setResponse(deviceStrings, true, devicesFound);
     }
 
     public override string ToString()

@@ -7,11 +7,11 @@ namespace BusLink2.Logic.Requests
     public class FunctionRequest : Request
     {
         public FunctionRequest(System.Action<bool> function)
-          : base((System.Action<Response>)(r => function(!r.hasError())), true)
+          : base(r => function(!r.hasError()), true)
         {
         }
 
-        protected override void onExecute() => this.setResponse((object)null, true, 0);
+        protected override void onExecute() => this.setResponse(null, true, 0);
 
         public override string ToString()
         {

@@ -55,7 +55,7 @@ namespace BusLink2.Logic.Requests
                 if (ipr.NumBits == 32)
                 {
                     // A 32-bit parameter keeps its upper 16 bits in the word at the next address.
-                    returnValue = DummyDevice.lin_GetLinConfig((ushort)(ipr.Address + (ushort)1), highd);
+                    returnValue = DummyDevice.lin_GetLinConfig((ushort)(ipr.Address + 1), highd);
                     if (returnValue != 0)
                     {
                         this.setResponse(0U, false, returnValue);
@@ -65,11 +65,11 @@ namespace BusLink2.Logic.Requests
                 // Example: low word 0x1234, high word 0x0001 and LowBit 4 give 0x00011234 >> 4 =
                 // 0x1123. With NumBits 8 that becomes 0x23.
                 int value = 0;
-                value = ((int)highd[0] & (int)ushort.MaxValue) << 16;
-                value |= (int)lowd[0] & (int)ushort.MaxValue;
+                value = ((int)highd[0] & ushort.MaxValue) << 16;
+                value |= (int)lowd[0] & ushort.MaxValue;
                 // The shift is arithmetic on int, so a 32-bit value with its top bit set fills
                 // with ones.
-                value >>= (int)ipr.LowBit;
+                value >>= ipr.LowBit;
                 // A 32-bit value keeps all its bits; the narrower widths are masked.
                 switch (ipr.NumBits)
                 {
@@ -83,10 +83,10 @@ namespace BusLink2.Logic.Requests
                         value &= 15;
                         break;
                     case 8:
-                        value &= (int)byte.MaxValue;
+                        value &= byte.MaxValue;
                         break;
                     case 16:
-                        value &= (int)ushort.MaxValue;
+                        value &= ushort.MaxValue;
                         break;
                 }
                 if (ipr.Signed)
@@ -111,17 +111,17 @@ namespace BusLink2.Logic.Requests
                         case 8:
                             // The sbyte and short casts sign-extend. For example 0xFF becomes -1
                             // and 0x8000 becomes -32768.
-                            value = (int)(sbyte)value;
+                            value = (sbyte)value;
                             break;
                         case 16:
-                            value = (int)(short)value;
+                            value = (short)value;
                             break;
                     }
                 }
-                IParameter parameter = (IParameter)new Parameter_OLD()
+                IParameter parameter = new Parameter_OLD()
                 {
                     InternalName = ipr.Name,
-                    Value = (object)value
+                    Value = value
                 };
                 parameterList.Add(parameter);
                 
@@ -129,7 +129,7 @@ namespace BusLink2.Logic.Requests
                     DialogManager.Instance.ReportProgress("", true);
             }
 
-            this.setResponse((object)parameterList, true, 0);
+            this.setResponse(parameterList, true, 0);
         }
 
         public override string ToString()

@@ -24,11 +24,11 @@ namespace BusLink2.Logic.Requests
             int linConfigResult = DummyDevice.lin_GetLinConfig(this._actuator.StatusAddress, value);
             if (linConfigResult != 0)
             {
-                this.setResponse((object)0U, false, linConfigResult);
+                this.setResponse(0U, false, linConfigResult);
             }
             else
             {
-                this.setResponse((object)value[0], true, linConfigResult);
+                this.setResponse(value[0], true, linConfigResult);
             }
         }
 

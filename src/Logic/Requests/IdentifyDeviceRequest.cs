@@ -21,7 +21,7 @@ namespace BusLink2.Logic.Requests
     {
       byte[] bytes = Encoding.ASCII.GetBytes(this.m_address);
       U2lDriver.u2l_IdentifyUsb2Lin(bytes);
-      this.setResponse((object) null, true, 0);
+      this.setResponse(null, true, 0);
     }
 
     public override string ToString()

@@ -102,13 +102,13 @@ namespace BusLink2.Logic.Requests
                     // driver error code.
                     if (!isSuccess)
                     {
-                        this.setResponse((object)null, false, linConfigResult);
+                        this.setResponse(null, false, linConfigResult);
                         return;
                     }
                 }
             }
 
-            this.setResponse((object)null, true, 0);
+            this.setResponse(null, true, 0);
         }
 
         public override string ToString()

@@ -39,7 +39,7 @@ namespace BusLink2.Logic.Requests
 
             // The shift is done in 64 bits, because 1U << 32 would shift by 0 and give mask 0. For
             // numBits 32 the mask is therefore all ones, and no bits of the read-back word are merged.
-            this.m_mask = (uint)(((1UL << (int)this.m_numBits) - 1UL) << (int)this.m_lowBit);
+            this.m_mask = (uint)(((1UL << this.m_numBits) - 1UL) << this.m_lowBit);
         }
 
         public SetConfigRequest(System.Action<Response> callback, int value, ushort address, byte numBits = 16, byte lowBit = 0)
@@ -53,7 +53,7 @@ namespace BusLink2.Logic.Requests
             this.m_numBits = numBits;
             this.m_lowBit = lowBit;
 
-            this.m_mask = (uint)(((1UL << (int)this.m_numBits) - 1UL) << (int)this.m_lowBit);
+            this.m_mask = (uint)(((1UL << this.m_numBits) - 1UL) << this.m_lowBit);
         }
 
         /// <summary>
@@ -127,50 +127,50 @@ namespace BusLink2.Logic.Requests
                 switch (this.m_numBits)
                 {
                     case 1:
-                        value &= (uint)1;
+                        value &= 1;
                         break;
                     case 2:
-                        value &= (uint)3;
+                        value &= 3;
                         break;
                     case 4:
-                        value &= (uint)15;
+                        value &= 15;
                         break;
                     case 8:
-                        value &= (uint)byte.MaxValue;
+                        value &= byte.MaxValue;
                         break;
                     case 16:
-                        value &= (uint)ushort.MaxValue;
+                        value &= ushort.MaxValue;
                         break;
                     case 32:
                         break;
                     default:
                         throw new ArgumentException("Invalid datatype - numBits should be 1, 2, 4, 8 or 16");
                 }
-                value <<= (int)this.m_lowBit;
+                value <<= this.m_lowBit;
                 // Keeps the bits of the current word outside the field. For 16-bit and wider
                 // fields the mask covers the whole word, so no bits are merged.
                 value |= ~this.m_mask & dataArray[0];
                 // Only the low 16 bits go to the base address. The upper half of a 32-bit value
                 // follows at the next address, and only after the low half has been verified.
-                linConfigResult = DummyDevice.lin_SetLinConfig(this.m_address, value & (uint)ushort.MaxValue);
+                linConfigResult = DummyDevice.lin_SetLinConfig(this.m_address, value & ushort.MaxValue);
                 if (linConfigResult == 0)
                 {
                     // Waits 30 ms before the read-back. The response carries the last word read
                     // back, even when the request fails.
                     Thread.Sleep(30);
                     linConfigResult = DummyDevice.lin_GetLinConfig(this.m_address, dataArray);
-                    if (linConfigResult == 0 && dataArray[0] == (value & (uint)ushort.MaxValue))
+                    if (linConfigResult == 0 && dataArray[0] == (value & ushort.MaxValue))
                     {
                         if (this.m_numBits == 32)
                         {
-                            linConfigResult = DummyDevice.lin_SetLinConfig((ushort)(this.m_address + (ushort)1), value >> 16 & (uint)ushort.MaxValue);
+                            linConfigResult = DummyDevice.lin_SetLinConfig((ushort)(this.m_address + 1), value >> 16 & ushort.MaxValue);
                             if (linConfigResult != 0)
                             {
                                 continue;
                             }
                             Thread.Sleep(30);
-                            linConfigResult = DummyDevice.lin_GetLinConfig((ushort)(this.m_address + (ushort)1), dataArray);
-                            if (linConfigResult != 0 || dataArray[0] != (value >> 16 & (uint)ushort.MaxValue))
+                            linConfigResult = DummyDevice.lin_GetLinConfig((ushort)(this.m_address + 1), dataArray);
+                            if (linConfigResult != 0 || dataArray[0] != (value >> 16 & ushort.MaxValue))
                             {
                                 continue;
                             }

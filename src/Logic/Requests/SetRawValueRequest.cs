@@ -22,22 +22,22 @@ namespace BusLink2.Logic.Requests
         protected override void onExecute()
         {
             uint[] dataArray = new uint[1];
-            int linConfigResult = DummyDevice.lin_SetLinConfig(this._address, this._value & (uint)ushort.MaxValue);
+            int linConfigResult = DummyDevice.lin_SetLinConfig(this._address, this._value & ushort.MaxValue);
             if (linConfigResult != 0)
             {
-                this.setResponse((object)null, false, linConfigResult);
+                this.setResponse(null, false, linConfigResult);
             }
             else
             {
                 Thread.Sleep(30);
                 linConfigResult = DummyDevice.lin_GetLinConfig(this._address, dataArray);
-                if (linConfigResult != 0 || dataArray[0] != (this._value & (uint)ushort.MaxValue))
+                if (linConfigResult != 0 || dataArray[0] != (this._value & ushort.MaxValue))
                 {
-                    this.setResponse((object)null, false, linConfigResult != 0 ? linConfigResult : (int)Response.ErrorCode.CFG_NOT_SET);
+                    this.setResponse(null, false, linConfigResult != 0 ? linConfigResult : (int)Response.ErrorCode.CFG_NOT_SET);
                 }
                 else
                 {
-                    this.setResponse((object)this._value, true, linConfigResult);
+                    this.setResponse(this._value, true, linConfigResult);
                 }
             }
         }

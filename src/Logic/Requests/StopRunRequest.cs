@@ -24,11 +24,11 @@ namespace BusLink2.Logic.Requests
             Thread.Sleep(30);
             if (linConfigResult == 0)
             {
-                this.setResponse((object)null, true, linConfigResult);
+                this.setResponse(null, true, linConfigResult);
             }
             else
             {
-                this.setResponse((object)null, false, linConfigResult);
+                this.setResponse(null, false, linConfigResult);
             }
         }
 

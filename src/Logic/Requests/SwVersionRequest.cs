@@ -24,12 +24,12 @@ namespace BusLink2.Logic.Requests
             byte[] data2 = new byte[1];
             string swVersion = null;
             short result = U2lDriver.lin_GetSoftware(data0, data1, data2);
-            if (result == (short) 0)
+            if (result == 0)
             {
-                swVersion = string.Format("V{0}-{1}", (object)data0[0], (object)(data1[0] / 10));
+                swVersion = string.Format("V{0}-{1}", data0[0], data1[0] / 10);
 
             }
-            this.setResponse((object)swVersion, result == (short)0, (int)result);
+            this.setResponse(swVersion, result == 0, result);
         }
     }
 }
