@@ -15,8 +15,8 @@ namespace BusLink2.Logic.Requests
 
         protected override void onExecute()
         {
-            byte num = U2lDriver.u2l_CloseDevice();
-            this.setResponse(null, num == 1, num);
+            byte result = U2lDriver.u2l_CloseDevice();
+            this.setResponse(null, result == 1, result);
         }
 
         public override string ToString()

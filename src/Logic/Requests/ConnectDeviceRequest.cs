@@ -126,14 +126,14 @@ namespace BusLink2.Logic.Requests
 
         private bool tryUsb2LinConnect()
         {
-            byte[] buf = System.Text.Encoding.ASCII.GetBytes(this.m_address);
+            byte[] addressBytes = System.Text.Encoding.ASCII.GetBytes(this.m_address);
             for (uint i = 0; i < 2U; ++i)
             {
                 // Closes any open handle before each attempt to open the device. After two
                 // failures the request reports U2L_OPEN_DEVICE_ERROR (2).
                 U2lDriver.u2l_CloseDevice();
                 Thread.Sleep(150);
-                if (U2lDriver.u2l_OpenSpecificDevice(buf) == 1)
+                if (U2lDriver.u2l_OpenSpecificDevice(addressBytes) == 1)
                     return true;
             }
             this.setResponse(null, false, 2);
@@ -148,12 +148,12 @@ namespace BusLink2.Logic.Requests
             DebugPrinter.PrintEventMessage(string.Format("r={0}, buf={1}", linConfigResult, System.Text.Encoding.ASCII.GetString(response)), ConsoleColor.Black);
             if (linConfigResult == 0 && response[0] == 'L' && response[1] == 'A')
             {
-                string serverOutput = System.Text.Encoding.ASCII.GetString(response);
+                string hardwareId = System.Text.Encoding.ASCII.GetString(response);
                 // Strips trailing NUL padding from the 16-byte ID buffer.
-                serverOutput = serverOutput.TrimEnd(new char[1]);
+                hardwareId = hardwareId.TrimEnd(new char[1]);
                 // getDeviceInfo can return null for an unrecognised ID, and this still counts as a
                 // successful response.
-                this.setResponse(getDeviceInfo(serverOutput), true, 0);
+                this.setResponse(getDeviceInfo(hardwareId), true, 0);
                 return true;
             }
             return false;
@@ -175,38 +175,38 @@ namespace BusLink2.Logic.Requests
             BuslinkEnabler.Instance.SendFrame();
         }
 
-        private ConnectedDeviceInfo getDeviceInfo(string output)
+        private ConnectedDeviceInfo getDeviceInfo(string hardwareId)
         {
-            GlobalData.HardwareId = output;
+            GlobalData.HardwareId = hardwareId;
             // The patterns are not anchored, so each one can match anywhere in the ID.
             // Substring(0, 4) assumes the ID starts with "LA" and two digits. IO-Link INI files
             // are looked up in the "Can" folder.
-            if (Regex.IsMatch(output, "LA[0-9]{2}IC"))
+            if (Regex.IsMatch(hardwareId, "LA[0-9]{2}IC"))
                 return new ConnectedDeviceInfo()
                 {
                     type = ActuatorType.IC,
-                    IsBasic = output.EndsWith("B"),
-                    ConfigName = output,
-                    Name = output.Substring(0, 4) + "IC",
-                    IniFileName = Path.Combine(this.INI_PATH, "IC", string.Format("{0}.ini", output))
+                    IsBasic = hardwareId.EndsWith("B"),
+                    ConfigName = hardwareId,
+                    Name = hardwareId.Substring(0, 4) + "IC",
+                    IniFileName = Path.Combine(this.INI_PATH, "IC", string.Format("{0}.ini", hardwareId))
                 };
-            if (Regex.IsMatch(output, "LA[0-9]{2}CA"))
+            if (Regex.IsMatch(hardwareId, "LA[0-9]{2}CA"))
                 return new ConnectedDeviceInfo()
                 {
                     type = ActuatorType.CAN,
-                    IsBasic = output.EndsWith("B"),
-                    ConfigName = output,
-                    Name = output.Substring(0, 4) + "CAN",
-                    IniFileName = Path.Combine(this.INI_PATH, "Can", string.Format("{0}.ini", output))
+                    IsBasic = hardwareId.EndsWith("B"),
+                    ConfigName = hardwareId,
+                    Name = hardwareId.Substring(0, 4) + "CAN",
+                    IniFileName = Path.Combine(this.INI_PATH, "Can", string.Format("{0}.ini", hardwareId))
                 };
-            if (Regex.IsMatch(output, "LA[0-9]{2}IO"))
+            if (Regex.IsMatch(hardwareId, "LA[0-9]{2}IO"))
                 return new ConnectedDeviceInfo()
                 {
                     type = ActuatorType.IO_LINK,
-                    IsBasic = output.EndsWith("B"),
-                    ConfigName = output,
-                    Name = output.Substring(0, 4) + "IO-link",
-                    IniFileName = Path.Combine(this.INI_PATH, "Can", string.Format("{0}.ini", output))
+                    IsBasic = hardwareId.EndsWith("B"),
+                    ConfigName = hardwareId,
+                    Name = hardwareId.Substring(0, 4) + "IO-link",
+                    IniFileName = Path.Combine(this.INI_PATH, "Can", string.Format("{0}.ini", hardwareId))
                 };
             return null;
         }

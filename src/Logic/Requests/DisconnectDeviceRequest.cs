@@ -18,14 +18,14 @@ namespace BusLink2.Logic.Requests
             U2lDriver.u2l_SetUsageOfControlLink(4);
             U2lDriver.lin_CloseConfig();
             U2lDriver.lin_CloseLinConfig();
-            byte num = 0;
+            byte result = 0;
             for (uint index = 0; index < 2U; ++index)
             {
-                num = U2lDriver.u2l_CloseDevice();
-                if (num == 1)
+                result = U2lDriver.u2l_CloseDevice();
+                if (result == 1)
                     break;
             }
-            this.setResponse(null, num == 1, num);
+            this.setResponse(null, result == 1, result);
         }
 
         public override string ToString()

@@ -24,15 +24,15 @@ namespace BusLink2.Logic.Requests
 
         protected override void onExecute()
         {
-            List<InternalParameter_OLD> list = this._actuator.GetAllInternalParameters();
+            List<InternalParameter_OLD> internalParameters = this._actuator.GetAllInternalParameters();
 
 
-            List<IParameter> parameterList = new List<IParameter>(list.Count);
+            List<IParameter> parameterList = new List<IParameter>(internalParameters.Count);
 
             // Both timestamps start equal, so the first keep-alive frame goes out only after 1000
             // ms of reads, not before the first read.
             this.oldTime = this.newTime = System.Environment.TickCount;
-            foreach (InternalParameter_OLD ipr in list)
+            foreach (InternalParameter_OLD internalParameter in internalParameters)
             {
                 newTime = System.Environment.TickCount;
                 // Sends the bus-enable frame at least once a second during a long read-out.
@@ -42,20 +42,20 @@ namespace BusLink2.Logic.Requests
                     BuslinkEnabler.Instance.SendFrame();
                     oldTime = newTime;
                 }
-                uint[] lowd = new uint[1];
-                // highd stays 0 unless the parameter is 32 bits wide, so narrow parameters take no
+                uint[] lowWord = new uint[1];
+                // highWord stays 0 unless the parameter is 32 bits wide, so narrow parameters take no
                 // bits from the high half.
-                uint[] highd = new uint[1];
-                int returnValue = DummyDevice.lin_GetLinConfig(ipr.Address, lowd);
+                uint[] highWord = new uint[1];
+                int returnValue = DummyDevice.lin_GetLinConfig(internalParameter.Address, lowWord);
                 if (returnValue != 0)
                 {
                     this.setResponse(0U, false, returnValue);
                     return;
                 }
-                if (ipr.NumBits == 32)
+                if (internalParameter.NumBits == 32)
                 {
                     // A 32-bit parameter keeps its upper 16 bits in the word at the next address.
-                    returnValue = DummyDevice.lin_GetLinConfig((ushort)(ipr.Address + 1), highd);
+                    returnValue = DummyDevice.lin_GetLinConfig((ushort)(internalParameter.Address + 1), highWord);
                     if (returnValue != 0)
                     {
                         this.setResponse(0U, false, returnValue);
@@ -65,13 +65,13 @@ namespace BusLink2.Logic.Requests
                 // Example: low word 0x1234, high word 0x0001 and LowBit 4 give 0x00011234 >> 4 =
                 // 0x1123. With NumBits 8 that becomes 0x23.
                 int value = 0;
-                value = ((int)highd[0] & ushort.MaxValue) << 16;
-                value |= (int)lowd[0] & ushort.MaxValue;
+                value = ((int)highWord[0] & ushort.MaxValue) << 16;
+                value |= (int)lowWord[0] & ushort.MaxValue;
                 // The shift is arithmetic on int, so a 32-bit value with its top bit set fills
                 // with ones.
-                value >>= ipr.LowBit;
+                value >>= internalParameter.LowBit;
                 // A 32-bit value keeps all its bits; the narrower widths are masked.
-                switch (ipr.NumBits)
+                switch (internalParameter.NumBits)
                 {
                     case 1:
                         value &= 1;
@@ -89,9 +89,9 @@ namespace BusLink2.Logic.Requests
                         value &= ushort.MaxValue;
                         break;
                 }
-                if (ipr.Signed)
+                if (internalParameter.Signed)
                 {
-                    switch (ipr.NumBits)
+                    switch (internalParameter.NumBits)
                     {
                         // For a signed 2-bit field the raw values 2 and 3 decode to -2 and -1,
                         // while 0 and 1 stay as they are.
@@ -120,7 +120,7 @@ namespace BusLink2.Logic.Requests
                 }
                 IParameter parameter = new Parameter_OLD()
                 {
-                    InternalName = ipr.Name,
+                    InternalName = internalParameter.Name,
                     Value = value
                 };
                 parameterList.Add(parameter);

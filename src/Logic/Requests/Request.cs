@@ -115,9 +115,9 @@ namespace BusLink2.Logic.Requests
             return true;
         }
 
-        public void setLock(bool b)
+        public void setLock(bool locked)
         {
-            m_isLocked = b;
+            m_isLocked = locked;
         }
         
         public void execute()
