@@ -127,7 +127,7 @@ namespace BusLink2.Logic.Requests
         private bool tryUsb2LinConnect()
         {
             byte[] addressBytes = System.Text.Encoding.ASCII.GetBytes(this.m_address);
-            for (uint i = 0; i < 2U; ++i)
+            for (uint i = 0; i < NUM_TRIES; ++i)
             {
                 // Closes any open handle before each attempt to open the device. After two
                 // failures the request reports U2L_OPEN_DEVICE_ERROR (2).

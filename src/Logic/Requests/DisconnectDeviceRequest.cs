@@ -19,7 +19,7 @@ namespace BusLink2.Logic.Requests
             U2lDriver.lin_CloseConfig();
             U2lDriver.lin_CloseLinConfig();
             byte result = 0;
-            for (uint index = 0; index < 2U; ++index)
+            for (uint index = 0; index < NUM_TRIES; ++index)
             {
                 result = U2lDriver.u2l_CloseDevice();
                 if (result == 1)

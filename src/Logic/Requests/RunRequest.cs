@@ -70,7 +70,7 @@ namespace BusLink2.Logic.Requests
                     int linConfigResult = 0;
                     bool isSuccess = false;
 
-                    for (uint j = 0; j < 2; j++)
+                    for (uint j = 0; j < NUM_TRIES; j++)
                     {
                         // Gives queued requests a chance to run before each write. A false result
                         // ends the request without a response.
@@ -90,7 +90,7 @@ namespace BusLink2.Logic.Requests
                                 intervalMilliseconds = 30;
                             }
                             Thread.Sleep(30 - intervalMilliseconds);
-                            if (!this.dispatchIntermediateMs(350))
+                            if (!this.dispatchIntermediateMs(INTERMEDIATE_DISPATCH_TIME))
                             {
                                 return;
                             }

@@ -111,7 +111,7 @@ namespace BusLink2.Logic.Requests
             int linConfigResult = 0;
             bool isSuccess = false;
 
-            for (uint i = 0; i < 2; i++)
+            for (uint i = 0; i < NUM_TRIES; i++)
             {
                 // Fields narrower than 16 bits are read first so that the other bits of the word
                 // are preserved. A failed read uses up one of the two attempts.
@@ -157,7 +157,7 @@ namespace BusLink2.Logic.Requests
                 {
                     // Waits 30 ms before the read-back. The response carries the last word read
                     // back, even when the request fails.
-                    Thread.Sleep(30);
+                    Thread.Sleep(TIME_AFTER_SET);
                     linConfigResult = DummyDevice.lin_GetLinConfig(this.m_address, dataArray);
                     if (linConfigResult == 0 && dataArray[0] == (value & ushort.MaxValue))
                     {
@@ -168,7 +168,7 @@ namespace BusLink2.Logic.Requests
                             {
                                 continue;
                             }
-                            Thread.Sleep(30);
+                            Thread.Sleep(TIME_AFTER_SET);
                             linConfigResult = DummyDevice.lin_GetLinConfig((ushort)(this.m_address + 1), dataArray);
                             if (linConfigResult != 0 || dataArray[0] != (value >> 16 & ushort.MaxValue))
                             {

@@ -29,7 +29,7 @@ namespace BusLink2.Logic.Requests
             }
             else
             {
-                Thread.Sleep(30);
+                Thread.Sleep(TIME_AFTER_SET);
                 linConfigResult = DummyDevice.lin_GetLinConfig(this._address, dataArray);
                 if (linConfigResult != 0 || dataArray[0] != (this._value & ushort.MaxValue))
                 {
