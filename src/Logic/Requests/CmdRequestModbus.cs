@@ -19,36 +19,35 @@ namespace BusLink2.Logic.Requests {
 
         protected override void onExecute() {
             // Each command maps to one code written to the command register, e.g. Out is 128 and
-            // Stop is 2. These match the ACTUATOR_RUN_* and SET_OFFSET constants below, which the
-            // switch does not use, so a change must be made in both places.
+            // Stop is 2.
             uint cmd = 0;
             switch (_command) {
                 case PositionCommands.Out: {
-                        cmd = 128;
+                        cmd = ACTUATOR_RUN_OUT;
                         break;
                     }
                 case PositionCommands.In: {
-                        cmd = 129;
+                        cmd = ACTUATOR_RUN_IN;
                         break;
                     }
                 case PositionCommands.RunToPos: {
-                        cmd = 1;
+                        cmd = ACTUATOR_RUN_TO_POS;
                         break;
                     }
                 case PositionCommands.Stop: {
-                        cmd = 2;
+                        cmd = ACTUATOR_RUN_STOP;
                         break;
                     }
                 case PositionCommands.SetOffset: {
-                        cmd = 132;
+                        cmd = SET_OFFSET;
                         break;
                     }
                 case PositionCommands.InitIn: {
-                        cmd = 5;
+                        cmd = ACTUATOR_RUN_INIT_IN;
                         break;
                     }
                 case PositionCommands.InitOut: {
-                        cmd = 4;
+                        cmd = ACTUATOR_RUN_INIT_OUT;
                         break;
                     }
                 // Any PositionCommands value without a case throws here, before anything is
