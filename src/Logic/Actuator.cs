@@ -255,7 +255,7 @@ namespace BusLink2.Logic
 
                     raisePositionUpdated();
                 }
-            }, "POSITION", false, CommunicationMonitor.POSITION_INTERVAL, 2);
+            }, "POSITION", false, CommunicationMonitor.POSITION_INTERVAL, (int)Priority.POSITION);
         }
 
         private const double K = 0.25;
@@ -677,7 +677,7 @@ namespace BusLink2.Logic
             }
         }
 
-        public Monitor StartMonitor(Action<int?> callback, string parameter, bool rawValue, uint interval = 100, int priority = 3)
+        public Monitor StartMonitor(Action<int?> callback, string parameter, bool rawValue, uint interval = 100, int priority = (int)Priority.MONITOR)
         {
             if (callback == null)
             {
@@ -690,7 +690,7 @@ namespace BusLink2.Logic
             }, this, rawValue, interval, priority));
         }
 
-        public Monitor StartMonitorRealValue(Action<int?, double?> callback, string parameter, bool rawValue, uint interval = 100, int priority = 3)
+        public Monitor StartMonitorRealValue(Action<int?, double?> callback, string parameter, bool rawValue, uint interval = 100, int priority = (int)Priority.MONITOR)
         {
             if (callback == null)
             {

@@ -331,11 +331,11 @@ namespace BusLink2.Logic
 					new StopRunRequest((response) => { }, this /* No point in checking response */ ),
 					new BlockingRequest((response) => { }, RUN_TO_POS_TIMEOUT),
 					_runRequest
-				}, 1);
+				}, (uint)Priority.RUN);
 			}
 			else
 			{
-				RequestQueue.enqueuePrioritized(_runRequest, 1);
+				RequestQueue.enqueuePrioritized(_runRequest, (uint)Priority.RUN);
 			}
 		}
 
@@ -412,7 +412,7 @@ namespace BusLink2.Logic
 					new BlockingRequest((response) => { }, RUN_TO_POS_TIMEOUT),
 					targetPosRequest,
 					_runRequest
-				}, 1);
+				}, (uint)Priority.RUN);
 			}
 			else
 			{
@@ -420,7 +420,7 @@ namespace BusLink2.Logic
 				{
 					targetPosRequest,
 					_runRequest
-				}, 1);
+				}, (uint)Priority.RUN);
 			}
 		}
 
@@ -493,7 +493,7 @@ namespace BusLink2.Logic
                     raiseActuatorStatusUpdated();
                 }
 				
-			}, "ACTUATOR_STATUS_RUNNING_OUT", true, 100, 3);
+			}, "ACTUATOR_STATUS_RUNNING_OUT", true, 100, (int)Priority.MONITOR);
 		}
 
 		// # Voltage monitor
@@ -508,7 +508,7 @@ namespace BusLink2.Logic
                     VoltageUpdated?.Invoke(vccAd, ConvertVoltage(vccAd));
                 }
 				
-			}, "AD_VCC", false, 100, 3);
+			}, "AD_VCC", false, 100, (int)Priority.MONITOR);
 		}
 
 		protected override void StopStatusMonitoring()

@@ -120,7 +120,7 @@ namespace BusLink2.Logic
                     _load = (int)value;
                     raiseLoadUpdated();
                 }
-            }, "ACTUATOR_STATUS_LOAD_CELL", false, 100, 3);
+            }, "ACTUATOR_STATUS_LOAD_CELL", false, 100, (int)Priority.MONITOR);
         }
 
         private void stopLoadMonitoring()
