@@ -65,11 +65,11 @@ namespace BusLink2.Logic
             //Unless the extended checksum model is used a sum over data should not include PCI.
             for (byte i = (byte)((enhanced) ? 0 : 1); i < frameData.Length - 1; i++)
             {
-                tmpSum = (ushort)(tmpSum + (ushort)frameData[i]);
+                tmpSum = (ushort)(tmpSum + frameData[i]);
 
                 //If this sum is bigger than 255, bring back to 0-255 before next activity
                 tmpSum = (ushort)(tmpSum + (ushort)((tmpSum >> 8) & 0x01));
-                tmpSum = (ushort)(tmpSum & (ushort)0xFF);
+                tmpSum = (ushort)(tmpSum & 0xFF);
             }
             // Worked example: a running sum of 0x1F0 folds to 0xF1, which inverts to 0x0E.
             return (byte)(0xFF & (byte)~tmpSum);

@@ -205,7 +205,7 @@ namespace BusLink2.Logic
                         ushort letters;
                         if (ushort.TryParse(valueToConvert.ToString(), out letters))
                         {
-                            byte[] bytes = BitConverter.GetBytes((ushort)letters);
+                            byte[] bytes = BitConverter.GetBytes(letters);
                         
                             char[] converted = System.Text.Encoding.UTF8.GetString(bytes).ToCharArray();
                             valueConverted = existingValue + new String(converted);

@@ -27,9 +27,9 @@ namespace BusLink2.Logic
 
             int hours = time / 3600;
             int secondsInHours = hours * 3600;
-            int minutes = (int)((time - secondsInHours) / 60);
+            int minutes = (time - secondsInHours) / 60;
             int secondsInMinutes = minutes * 60;
-            int seconds = (int)(time - secondsInHours - secondsInMinutes);
+            int seconds = time - secondsInHours - secondsInMinutes;
             return string.Format("{0}{1} {2}{3} {4}{5}", hours, UILanguage.getTranslation("UNIT_HOURS"),
                                                           minutes, UILanguage.getTranslation("UNIT_MINUTES"),
                                                           seconds, UILanguage.getTranslation("UNIT_SECONDS"));

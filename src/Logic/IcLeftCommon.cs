@@ -504,7 +504,7 @@ namespace BusLink2.Logic
             {
                 if (value != null)
                 {
-                    int vccAd = (int)value.Value;
+                    int vccAd = value.Value;
                     VoltageUpdated?.Invoke(vccAd, ConvertVoltage(vccAd));
                 }
 				

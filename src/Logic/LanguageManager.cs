@@ -249,7 +249,7 @@ namespace BusLink2.Logic
 
             try
             {
-                using DbDataReader reader = (DbDataReader)command.ExecuteReader();
+                using DbDataReader reader = command.ExecuteReader();
 
                 // A missing row and a NULL cell both raise ArgumentException, while a database
                 // error becomes InvalidOperationException.

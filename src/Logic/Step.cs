@@ -76,16 +76,16 @@ namespace BusLink2.Logic
                 case StepType.RunIn:
                     // Speed is written to MAX_SPEED before the move is issued, and both results
                     // are ignored.
-                    Actuator.SetParameterValue(new Action<bool>((b) => { }), "MAX_SPEED", speed, -1);
-                    Actuator.RunIn(new Action<bool?>((b) => { }));
+                    Actuator.SetParameterValue((b) => { }, "MAX_SPEED", speed, -1);
+                    Actuator.RunIn((b) => { });
                     break;
                 case StepType.RunOut:
-                    Actuator.SetParameterValue(new Action<bool>((b) => { }), "MAX_SPEED", speed, -1);
-                    Actuator.RunOut(new Action<bool?>((b) => { }));
+                    Actuator.SetParameterValue((b) => { }, "MAX_SPEED", speed, -1);
+                    Actuator.RunOut((b) => { });
                     break;
                 case StepType.RunToPosition:
-                    Actuator.SetParameterValue(new Action<bool>((b) => { }), "MAX_SPEED", speed, -1);
-                    Actuator.RunToPosition(new Action<bool?>((b) => { }), targetPosition);
+                    Actuator.SetParameterValue((b) => { }, "MAX_SPEED", speed, -1);
+                    Actuator.RunToPosition((b) => { }, targetPosition);
                     break;
                 case StepType.Pause:
                 default:
