@@ -96,22 +96,22 @@ namespace BusLink2.Logic
         private bool verifyChecksum()
         {
             var content = File.ReadAllLines(FileName);
-            foreach (string s in content)
+            foreach (string line in content)
             {
                 byte checksum = 0;
-                string res = s.Replace(":", "");
+                string record = line.Replace(":", "");
                 string crc;
                 byte crcbyte;
 
-                crc = res.Substring(res.Length - 2, 2);
+                crc = record.Substring(record.Length - 2, 2);
                 crcbyte = Convert.ToByte(crc, 16);
-                string hex = res.Substring(0, res.Length - 2);
-                Int32 bytes = 0;
+                string hex = record.Substring(0, record.Length - 2);
+                Int32 byteSum = 0;
                 for (int i = 0; i < hex.Length; i += 2)
                 {
-                    bytes += Convert.ToByte(hex.Substring(i, 2), 16);
+                    byteSum += Convert.ToByte(hex.Substring(i, 2), 16);
                 }
-                checksum = (byte)((~(bytes & 0xff)) + 1);
+                checksum = (byte)((~(byteSum & 0xff)) + 1);
                 if (checksum != crcbyte)
                 {
                     return false;
@@ -124,7 +124,7 @@ namespace BusLink2.Logic
         {
             //Config of LYNXIO II has to be set correctly
             uint[] linconfig;
-            byte[] numOfData = new byte[64];
+            byte[] linData = new byte[64];
             linconfig = new uint[1];
 
             lin_GetLinConfig(51, linconfig);
@@ -137,12 +137,12 @@ namespace BusLink2.Logic
             //First check if something is already connected
             u2l_SetUsageOfControlLink(1);
 
-            int NumOfData = 0;
+            int dataLength = 0;
             for (int i = 0; i <= 200; i++)
             {
                 System.Threading.Thread.Sleep(25);
-                NumOfData = u2l_GetData(numOfData);
-                if (NumOfData > 128)
+                dataLength = u2l_GetData(linData);
+                if (dataLength > 128)
                 {
                     break;
                 }
