@@ -51,28 +51,28 @@ namespace BusLink2.Logic
             frameData[9] = calculateLinChecksum(enhanced);
 
             /*try U2lDriver method*/
-            byte res = U2lDriver.u2l_SetData(frameData, 10);
+            byte result = U2lDriver.u2l_SetData(frameData, 10);
             // The 30 wait after each frame throttles consecutive sends. Success means the driver
             // returned exactly 1.
             Thread.Sleep(30);
-            return res == 1;
+            return result == 1;
         }
 
         private byte calculateLinChecksum(bool enhanced)
         {
             //sum of data-field content (bytes 1...8)
-            ushort tmpSum = 0;
+            ushort sum = 0;
             //Unless the extended checksum model is used a sum over data should not include PCI.
             for (byte i = (byte)((enhanced) ? 0 : 1); i < frameData.Length - 1; i++)
             {
-                tmpSum = (ushort)(tmpSum + frameData[i]);
+                sum = (ushort)(sum + frameData[i]);
 
                 //If this sum is bigger than 255, bring back to 0-255 before next activity
-                tmpSum = (ushort)(tmpSum + (ushort)((tmpSum >> 8) & 0x01));
-                tmpSum = (ushort)(tmpSum & 0xFF);
+                sum = (ushort)(sum + (ushort)((sum >> 8) & 0x01));
+                sum = (ushort)(sum & 0xFF);
             }
             // Worked example: a running sum of 0x1F0 folds to 0xF1, which inverts to 0x0E.
-            return (byte)(0xFF & (byte)~tmpSum);
+            return (byte)(0xFF & (byte)~sum);
         }
     }
 }

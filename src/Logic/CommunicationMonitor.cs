@@ -69,11 +69,11 @@ namespace BusLink2.Logic
 
                     //Check if current Request is running too long
                     bool waiting = RequestDispatcher.isWaiting();
-                    DateTime firstTimestamp = RequestDispatcher.getLastTimestamp();
-                    DateTime secondTimestamp = DateTime.Now;
+                    DateTime requestStartTimestamp = RequestDispatcher.getLastTimestamp();
+                    DateTime now = DateTime.Now;
                     // The timeout only counts while the dispatcher is not waiting, i.e. while a
                     // request is in progress.
-                    if (!waiting && secondTimestamp.Subtract(firstTimestamp).TotalMilliseconds > MAX_REQUEST_TIME)
+                    if (!waiting && now.Subtract(requestStartTimestamp).TotalMilliseconds > MAX_REQUEST_TIME)
                     {
                         Request faultyRequest = RequestDispatcher.getCurrentRequest();
                         if (faultyRequest != null)

@@ -181,13 +181,13 @@ namespace BusLink2.Logic
                         // word and existingValue is the low word. For example, high 1 and low 2
                         // give 1 << 16 | 2 = 65538. If either half does not parse, the incoming
                         // value is passed through unchanged.
-                        int highSFRevisionNumber, lowSFRevisionNumber  = 0;
+                        int highWord, lowWord  = 0;
 
                         //Parsing the existing values to see which ones are usable
-                        if ((int.TryParse(existingValue, out lowSFRevisionNumber)) && (int.TryParse(valueToConvert.ToString(), out highSFRevisionNumber)))
+                        if ((int.TryParse(existingValue, out lowWord)) && (int.TryParse(valueToConvert.ToString(), out highWord)))
                         {
                             //Shifting 
-                            int? shiftedValues = (highSFRevisionNumber << 16 | lowSFRevisionNumber);
+                            int? shiftedValues = (highWord << 16 | lowWord);
                             valueConverted = shiftedValues.ToString() ?? "";
                         }
                         else

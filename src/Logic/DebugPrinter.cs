@@ -12,7 +12,7 @@ namespace BusLink2.Logic
     /// <summary>
     /// Serialises access to the console colours and the log file when several threads log at once.
     /// </summary>
-    private static readonly object obj = new object();
+    private static readonly object logLock = new object();
 
     /// <summary>
     /// Appending fails with an exception if this folder does not exist.
@@ -35,7 +35,7 @@ namespace BusLink2.Logic
       // Both flags start false, so by default this method prints nothing at all.
       if (shouldLog)
       {
-        lock (obj)
+        lock (logLock)
         {
           string timestamp = string.Format("[{0:00}:{1:00}:{2:00}:{3:000}]", DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second, DateTime.Now.Millisecond);
           string msg = string.Format("{0}\t{1}", timestamp, message);

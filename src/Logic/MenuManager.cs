@@ -98,7 +98,7 @@ namespace BusLink2.Logic
       tabItem.IsEnabled = true;
     }
 
-    public void InitializeTabControls(Actuator _currentActuator)
+    public void InitializeTabControls(Actuator currentActuator)
     {
       foreach (var tab in _mainTabs)
       {
@@ -106,7 +106,7 @@ namespace BusLink2.Logic
         var tabControl = (ITabControl)tab.Value.Content;
         if (tabControl != null)
         {
-          tabControl.Initialize(this, _currentActuator);
+          tabControl.Initialize(this, currentActuator);
         }
       }
     }
