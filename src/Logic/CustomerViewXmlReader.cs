@@ -167,8 +167,6 @@ namespace BusLink2.Logic
         public void checkType(Dictionary<string, string> regDic, out string valueConverted, object valueToConvert, string existingValue)
         {
 
-            Dictionary<String, String> returnDic = new Dictionary<string, string>();
-
             valueConverted = "";
 
             foreach (var d in regDic)
@@ -229,8 +227,6 @@ namespace BusLink2.Logic
         public int getWordCount(Dictionary<string, string> regDic)
         { 
         
-            Dictionary<String, String> returnDic = new Dictionary<string, string>();
-
             foreach (var d in regDic)
             {
                 if (d.Key == "bytes")

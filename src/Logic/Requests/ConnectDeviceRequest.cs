@@ -58,7 +58,6 @@ namespace BusLink2.Logic.Requests
                 }
             }
 
-            DateTime hb_04InitTime = DateTime.Now;
             U2lDriver.lin_UseSync(1);
             // This loop ends when tryIcCan succeeds or the connect is cancelled.
             while (true)

@@ -107,7 +107,6 @@ namespace BusLink2.Logic.Requests
         protected override void onExecute()
         {
             uint[] dataArray = new uint[1];
-            DateTime now = System.DateTime.Now;
             int linConfigResult = 0;
             bool isSuccess = false;
 
