@@ -38,9 +38,9 @@ namespace BusLink2.Logic
             frameData[8] = 255; /*PCI MSB*/
 
             enhanced = Settings.Default.MagicFrameChecksumType.Equals("Enhanced");
-            SubscriptionManager.Instance.Subscribe(EventType.MAGIC_FRAME_CHECKSUM_TYPE_CHANGED, (obj) =>
+            SubscriptionManager.Instance.Subscribe(EventType.MAGIC_FRAME_CHECKSUM_TYPE_CHANGED, (checksumType) =>
             {
-                enhanced = ((string)obj).Equals("Enhanced");
+                enhanced = ((string)checksumType).Equals("Enhanced");
             });
         }
 

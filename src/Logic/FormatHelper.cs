@@ -21,9 +21,9 @@ namespace BusLink2.Logic
         /// Splits seconds into hours, minutes and seconds, e.g. 3725 gives 1 h 2 min 5 s. Negative
         /// input gives negative parts.
         /// </summary>
-        public static string FormatTime(object obj)
+        public static string FormatTime(object value)
         {
-            int time = (int)obj;
+            int time = (int)value;
 
             int hours = time / 3600;
             int secondsInHours = hours * 3600;

@@ -47,7 +47,7 @@ namespace BusLink2.Logic
             }
         }
 
-        public void Publish(EventType eventType, object obj)
+        public void Publish(EventType eventType, object value)
         {
             // The subscribers are copied under the lock and called outside it, so a callback may
             // subscribe or unsubscribe, and the UI thread is never waited on while the lock is held.
@@ -62,7 +62,7 @@ namespace BusLink2.Logic
             foreach (var callback in subscribers)
             {
                 //used for calling functions in main UI thread.
-                System.Windows.Application.Current.Dispatcher.Invoke(callback, obj);
+                System.Windows.Application.Current.Dispatcher.Invoke(callback, value);
             }
         }
     }
