@@ -16,16 +16,16 @@ namespace BusLink2.Logic
         /// Text looks the string up as a translation key; Tag returns it unchanged. Any other enum
         /// value throws.
         /// </summary>
-        public static string TextTypeEvaluator(TextType textType, string str)
+        public static string TextTypeEvaluator(TextType textType, string tag)
         {
             string translation = null;
             switch (textType)
             {
                 case TextType.Text:
-                    translation = getTranslation(str);
+                    translation = getTranslation(tag);
                     break;
                 case TextType.Tag:
-                    translation = str;
+                    translation = tag;
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(textType));
@@ -73,9 +73,9 @@ namespace BusLink2.Logic
         /// </summary>
         public static bool doesLanguageExist(string language)
         {
-            foreach(string str in getAvailableLanguages(TextType.Tag))
+            foreach(string tag in getAvailableLanguages(TextType.Tag))
             {
-                if (str == language)
+                if (tag == language)
                 {
                     return true;
                 }

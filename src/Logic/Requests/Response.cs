@@ -45,11 +45,11 @@ namespace BusLink2.Logic.Requests
 
         public Request getRequest() => this.m_request;
 
-        public Response(object obj, bool isOk, int ret, Request request)
+        public Response(object obj, bool isOk, int returnValue, Request request)
         {
             this.m_object = obj;
             this.m_hasError = !isOk;
-            this.m_returnValue = ret;
+            this.m_returnValue = returnValue;
             this.m_request = request;
         }
     }
