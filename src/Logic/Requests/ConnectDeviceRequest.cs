@@ -135,7 +135,7 @@ namespace BusLink2.Logic.Requests
                 if (U2lDriver.u2l_OpenSpecificDevice(addressBytes) == 1)
                     return true;
             }
-            this.setResponse(null, false, 2);
+            this.setResponse(null, false, (int)Response.ErrorCode.U2L_OPEN_DEVICE_ERROR);
             return false;
         }
 

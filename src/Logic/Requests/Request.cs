@@ -140,7 +140,7 @@ namespace BusLink2.Logic.Requests
         public void setCancelResponse()
         {
             // default "canceled by user, no value returned".
-            setResponse(null, isOk: false, returnValue: 1);
+            setResponse(null, isOk: false, returnValue: (int)Response.ErrorCode.CANCELED);
         }
         
         /// <summary>
