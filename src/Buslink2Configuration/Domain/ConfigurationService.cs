@@ -130,13 +130,18 @@ namespace BusLink2.Buslink2Configuration.Domain
             startLoadConfigurationData();
         }
 
+        public void Disconnect()
+        {
+            DebugPrinter.PrintEventMessage(String.Format("{0} - Disconnect", GetHashCode()), ConsoleColor.DarkCyan);
+            cancel();
+        }
+
         /// <summary>
         /// While idle this cleans up at once; otherwise it only marks the session as cancelled, and
         /// cleanup happens when the load or apply still in progress reports back.
         /// </summary>
-        public void Disconnect()
+        private void cancel()
         {
-            DebugPrinter.PrintEventMessage(String.Format("{0} - Disconnect", GetHashCode()), ConsoleColor.DarkCyan);
             if (InitializationState == InitializationState.Idle)
             {
                 deinitialize();
@@ -244,14 +249,7 @@ namespace BusLink2.Buslink2Configuration.Domain
         private void connectionFailingHandler()
         {
             DebugPrinter.PrintEventMessage(String.Format("{0} - Connection Is Failing", GetHashCode()), ConsoleColor.DarkCyan);
-            if (InitializationState == InitializationState.Idle)
-            {
-                deinitialize();
-            }
-            else if (InitializationState != InitializationState.Cancelled)
-            {
-                InitializationState = InitializationState.Cancelled;
-            }
+            cancel();
         }
 
         private List<string> getConfigurationIniNames()
