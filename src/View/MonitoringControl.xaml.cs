@@ -314,16 +314,13 @@ namespace BusLink2.View
         #region Private Methods
 
         /// <summary>
-        /// Builds a snapshot of all chart data for the automatic log. It takes its number from the
-        /// same usedIndexes pool as the snapshot tabs, so automatic and manual snapshots never
-        /// share a number while both are open.
+        /// Picks the lowest free number and marks it used. With 0 and 2 in use, this gives 1. The
+        /// logging thread and the UI thread both use the pool, hence the lock.
         /// </summary>
-        private void GenerateSnapshot()
+        private int takeFreeIndex()
         {
             int index = 0;
 
-            // Picks the lowest free number. With 0 and 2 in use, index becomes 1. The logging
-            // thread and the UI thread both use the pool, hence the lock.
             lock (usedIndexes)
             {
                 while (usedIndexes.Contains(index))
@@ -331,6 +328,17 @@ namespace BusLink2.View
 
                 usedIndexes.Add(index);
             }
+            return index;
+        }
+
+        /// <summary>
+        /// Builds a snapshot of all chart data for the automatic log. It takes its number from the
+        /// same usedIndexes pool as the snapshot tabs, so automatic and manual snapshots never
+        /// share a number while both are open.
+        /// </summary>
+        private void GenerateSnapshot()
+        {
+            int index = takeFreeIndex();
 
 
             string fileType = Settings.Default.AutoLogFileType;
@@ -354,15 +362,7 @@ namespace BusLink2.View
         /// </summary>
         private void button_takeSnapshot_Click(object sender, RoutedEventArgs e)
         {
-            int index = 0;
-
-            lock (usedIndexes)
-            {
-                while (usedIndexes.Contains(index))
-                    index++;
-
-                usedIndexes.Add(index);
-            }
+            int index = takeFreeIndex();
 
             string header = BusLink2.Logic.UILanguage.getTranslation("TITLE_SNAPSHOT")+" " + index.ToString();
 
